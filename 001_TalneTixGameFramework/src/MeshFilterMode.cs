@@ -1,0 +1,9 @@
+namespace TalneTix.GameFramework {
+	/// <summary>
+	/// Whether the selected meshes are the ones drawn or the ones hidden.
+	/// </summary>
+	public enum MeshFilterMode {
+		DrawSelected,
+		HideSelected,
+	}
+}

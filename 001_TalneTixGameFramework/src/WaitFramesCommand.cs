@@ -1,0 +1,10 @@
+namespace TalneTix.GameFramework
+{
+	public class WaitFramesCommand : Command
+	{
+		/// <summary>
+		/// Frame count for the command to wait.
+		/// </summary>
+		public int Frames;
+	}
+}
