@@ -9,7 +9,7 @@ namespace TalneTix.GameFramework
     /// Provides utilities for fetching random numbers and
     /// values of multiple types.
     /// </summary>
-    public class RandomUtilities
+    public static class RandomUtilities
     {
         #region Public Static Methods
 
@@ -85,7 +85,7 @@ namespace TalneTix.GameFramework
         /// <typeparam name="T">The type of value returned.</typeparam>
         /// <param name="list">The <see cref="IList(TValue)"/> of one type.</param>
         /// <returns>The random value of the given type from the <see cref="IList"/>.</returns>
-        public static T FromList<T>(IList<T> list)
+        public static T FromList<T>(this IList<T> list)
         {
             // An empty list returns default(T) instead of throwing.
             if (list.Count < 1)
@@ -110,7 +110,7 @@ namespace TalneTix.GameFramework
         /// Randomly calculates a float between 0 and 1, returning true
         /// if the value is found to be between 0 and the passed in percentage.
         /// </summary>
-        public static bool PercentChance(double percentChance)
+        public static bool PercentChance(this double percentChance)
         {
             // Takes a 0–100 scale. For example, 25 becomes 0.25. Zero or less is never true. At
             // 100 or more it is always true, because NextDouble stays below 1.
@@ -126,7 +126,7 @@ namespace TalneTix.GameFramework
         /// <returns>One of the Dictionary's Keys, chosen randomly.</returns>
         /// <param name="distribution">A dictionary with keys to be returned paired
         /// with a distribution value to indicate the relative probability of each key.</param>
-        public static TResult FromDistribution<TResult>(Dictionary<TResult, int> distribution)
+        public static TResult FromDistribution<TResult>(this Dictionary<TResult, int> distribution)
         {
             // Values are relative weights. With {a: 1, b: 3}, total is 4 and random is 0–3. A draw
             // of 0 returns a, and 1–3 return b, so b comes up 75% of the time. A key with weight 0

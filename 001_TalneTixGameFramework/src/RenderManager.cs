@@ -249,10 +249,10 @@ namespace TalneTix.GameFramework
                     // Determine scalar to apply to string.
                     float textDisplayHeight;
                     // The scale that turns the font's line spacing into the display height. In
-                    // ViewportPercent mode, Size is a fraction of viewport height: Size 0.05 on a
+                    // Homogenous mode, Size is a fraction of viewport height: Size 0.05 on a
                     // 720-pixel viewport with LineSpacing 36 gives 0.05×720/36 = 1.0. Other modes
                     // use Camera2d, which must then be set.
-                    if (lbl.CoordinateSystem == CoordinateSystem2d.ViewportPercent)
+                    if (lbl.CoordinateSystem == CoordinateSystem2d.Homogenous)
                     {
                         float vh = Graphics.Viewport.Height;
                         textDisplayHeight = (lbl.Size * vh) / lbl.Font.LineSpacing;
@@ -283,7 +283,7 @@ namespace TalneTix.GameFramework
 
                     // Figure out the text display position given the chosen coordinates system.
                     Vector2 textDisplayPos;
-                    if (lbl.CoordinateSystem == CoordinateSystem2d.ViewportPercent)
+                    if (lbl.CoordinateSystem == CoordinateSystem2d.Homogenous)
                         textDisplayPos = new Vector2(lbl.Position.X * vpWidth, lbl.Position.Y * vpHeight);
                     else if (lbl.CoordinateSystem == CoordinateSystem2d.ScreenAlignedWorldPixel)
                         textDisplayPos = lbl.Position * Camera2d.WorldToScreen;
@@ -298,7 +298,7 @@ namespace TalneTix.GameFramework
                         // The shadow offset is scaled to the text's size: 77 times Size as a
                         // viewport fraction. For example, Size 0.05 gives a 3.85-pixel offset.
                         // Other modes first convert Size into that fraction.
-                        if (lbl.CoordinateSystem != CoordinateSystem2d.ViewportPercent)
+                        if (lbl.CoordinateSystem != CoordinateSystem2d.Homogenous)
                             textSize = lbl.Size / vpHeight * Camera2d.WorldToScreen.Y;
 
                         Vector2 dropShadowOffset = new Vector2(77f, 77f) * textSize;
@@ -324,10 +324,10 @@ namespace TalneTix.GameFramework
                     // Position is given as the center, so we need to adjust to the upper left corner
                     Vector2 positionUpperLeft = spriteComp.Position;
                     Vector2 size = spriteComp.Size;
-                    // Sprite Position is the centre only in ViewportPercent mode. There both
+                    // Sprite Position is the centre only in Homogenous mode. There both
                     // position and size are fractions of the viewport: centre (0.5,0.5) with size
                     // (0.2,0.2) on 1280×720 gives the top left (512,288) and size 256×144.
-                    if (spriteComp.CoordinateSystem == CoordinateSystem2d.ViewportPercent)
+                    if (spriteComp.CoordinateSystem == CoordinateSystem2d.Homogenous)
                     {
                         positionUpperLeft = (positionUpperLeft - size / 2) * vpSize;
                         size *= vpSize;
@@ -498,7 +498,7 @@ namespace TalneTix.GameFramework
 
                     Color channelColor = Color.White;
 
-                    if (channel == LitSpriteChannel.Diffuse)
+                    if (channel == LitSpriteChannel.Color)
                     {
                         channelColor = new Color(comp.Tint.X, comp.Tint.Y, comp.Tint.Z, comp.Tint.W * comp.Alpha);
                     }
@@ -507,14 +507,14 @@ namespace TalneTix.GameFramework
                         channelColor = new Color(1f, 1f, 1f, comp.Alpha);
                     }
 
-                    Texture2D texture = (channel == LitSpriteChannel.Diffuse) ? comp.ColorTexture : comp.NormalTexture;
+                    Texture2D texture = (channel == LitSpriteChannel.Color) ? comp.ColorTexture : comp.NormalTexture;
                     Rectangle? sourceRect = null;
                     Vector2 scale = new Vector2(size.X / texture.Width, size.Y / texture.Height);
                     Texture2D specularTexture = comp.SpecularTexture;
 
                     if (comp.CurrentAnimation != null && comp.CurrentAnimation.IsPlaying())
                     {
-                        texture = (channel == LitSpriteChannel.Diffuse) ? comp.CurrentAnimation.ColorSheet.Texture : comp.CurrentAnimation.NormalSheet.Texture;
+                        texture = (channel == LitSpriteChannel.Color) ? comp.CurrentAnimation.ColorSheet.Texture : comp.CurrentAnimation.NormalSheet.Texture;
                         // An animation replaces the specular texture as well, so SpecularSheet
                         // must be set even when only NormalSheet is used.
                         specularTexture = comp.CurrentAnimation.SpecularSheet.Texture;
@@ -922,12 +922,12 @@ namespace TalneTix.GameFramework
                         // Mesh filter
                         ModelComponent mcToDraw = components[mc];
                         // A null or empty MeshFilter draws every mesh. Otherwise HideSelected
-                        // skips the listed meshes and ShowSelected draws only them.
+                        // skips the listed meshes and DrawSelected draws only them.
                         if (mcToDraw.MeshFilter != null && mcToDraw.MeshFilter.Length > 0)
                         {
                             bool containsMesh = mcToDraw.MeshFilter.Contains(mesh.Name);
                             if ((containsMesh && mcToDraw.MeshFilterMode == MeshFilterMode.HideSelected) ||
-                                 (!containsMesh && mcToDraw.MeshFilterMode == MeshFilterMode.ShowSelected))
+                                 (!containsMesh && mcToDraw.MeshFilterMode == MeshFilterMode.DrawSelected))
                                 continue;
                         }
 

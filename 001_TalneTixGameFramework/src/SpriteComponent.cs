@@ -40,7 +40,7 @@ namespace TalneTix.GameFramework
          get
          {
             // Outside of the pixel coordinate space the position is used as it is.
-            if (CoordinateSystem != CoordinateSystem2d.Pixels)
+            if (CoordinateSystem != CoordinateSystem2d.WorldPixel)
             {
                // Outside pixel space, the center and the top-left are the same point.
                return (Position);
@@ -56,7 +56,7 @@ namespace TalneTix.GameFramework
          // The setter mirrors the getter, so setting then reading gives back the same value.
          set
          {
-            if (CoordinateSystem != CoordinateSystem2d.Pixels)
+            if (CoordinateSystem != CoordinateSystem2d.WorldPixel)
             {
                Position = value;
                return;
@@ -186,7 +186,7 @@ namespace TalneTix.GameFramework
             return;
          
          // Pixel space uses texel counts, e.g. a 64x32 texture gives size (64,32).
-         if (CoordinateSystem == CoordinateSystem2d.Pixels)
+         if (CoordinateSystem == CoordinateSystem2d.WorldPixel)
          {
             // We will just take the texel dimension of the texture, to define the size.
             // We simply record the texture dimensions in texels

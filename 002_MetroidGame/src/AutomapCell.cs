@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TalneTix.GameFramework;
-using TalneTix.GameFramework.Particles;
-using TalneTix.GameFramework.Tiles;
-using TalneTix.GameFramework.UserInterface;
-using TalneTix.GameFramework.Utility;
 
 namespace MetroidGame
 {
@@ -27,8 +23,8 @@ namespace MetroidGame
 
 			// background!
 			m_Background = new SpriteComponent();
-			m_Background.CoordinateSystem = CoordinateSystem2d.Normal;
-			m_Background.GroupId = (int)EDrawGroups.Automap;
+			m_Background.CoordinateSystem = CoordinateSystem2d.WorldPixel;
+			m_Background.GroupId = (int)DrawGroup.Automap;
 			m_Background.Position = new Vector2(0f, 0f);
 			m_Background.Size = AutomapCell.SIZE + AutomapCell.MARGIN * 2;
 			m_Background.Texture = m_SpriteSheet.Texture;
@@ -38,8 +34,8 @@ namespace MetroidGame
 
 			// left wall!
 			m_LeftWall = new SpriteComponent();
-			m_LeftWall.CoordinateSystem = CoordinateSystem2d.Normal;
-			m_LeftWall.GroupId = (int)EDrawGroups.Automap;
+			m_LeftWall.CoordinateSystem = CoordinateSystem2d.WorldPixel;
+			m_LeftWall.GroupId = (int)DrawGroup.Automap;
 			m_LeftWall.Position = new Vector2(0f, 0f);
 			m_LeftWall.Size = m_Background.Size;
 			m_LeftWall.Texture = m_SpriteSheet.Texture;
@@ -49,8 +45,8 @@ namespace MetroidGame
 
 			// top wall!
 			m_TopWall = new SpriteComponent();
-			m_TopWall.CoordinateSystem = CoordinateSystem2d.Normal;
-			m_TopWall.GroupId = (int)EDrawGroups.Automap;
+			m_TopWall.CoordinateSystem = CoordinateSystem2d.WorldPixel;
+			m_TopWall.GroupId = (int)DrawGroup.Automap;
 			m_TopWall.Position = new Vector2(0f, 0f);
 			m_TopWall.Size = m_Background.Size;
 			m_TopWall.Texture = m_SpriteSheet.Texture;
@@ -60,8 +56,8 @@ namespace MetroidGame
 
 			// Item dot!
 			m_Item = new SpriteComponent();
-			m_Item.CoordinateSystem = CoordinateSystem2d.Normal;
-			m_Item.GroupId = (int)EDrawGroups.Automap;
+			m_Item.CoordinateSystem = CoordinateSystem2d.WorldPixel;
+			m_Item.GroupId = (int)DrawGroup.Automap;
 			m_Item.Position = new Vector2(0f, 0f);
 			m_Item.Size = m_Background.Size;
 			m_Item.Texture = m_SpriteSheet.Texture;

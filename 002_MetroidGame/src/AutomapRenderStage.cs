@@ -21,7 +21,7 @@ namespace MetroidGame
             m_Graphics.SetRenderTarget(RenderTargets.Automap);
             m_Graphics.Clear(Color.Black);
             m_Graphics.BlendState = BlendState.NonPremultiplied;
-            m_RenderManager.Draw2dComponents(gameTime, ((int)MetroidRenderGroup.AutomapRoom));
+            m_RenderManager.Draw2dComponents(gameTime, ((int)DrawGroup.Automap));
             m_Graphics.SetRenderTarget(null);
         }
     }

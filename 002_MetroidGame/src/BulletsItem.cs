@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using TalneTix.GameFramework;
-using TalneTix.GameFramework.Utility;
 
 namespace MetroidGame
 {
@@ -47,15 +46,15 @@ namespace MetroidGame
 				switch (dice)
 				{
 					case 1:
-						m_Player.SoundBank.Play("PistolShot1", volumeDelta: 1f, pitchDelta: pitch);
+						m_Player.SoundBank.Play("PistolShot1", volume: 1f, pitch: pitch);
 						break;
 
 					case 2:
-						m_Player.SoundBank.Play("PistolShot2", volumeDelta: 1f, pitchDelta: pitch);
+						m_Player.SoundBank.Play("PistolShot2", volume: 1f, pitch: pitch);
 						break;
 
 					case 3:
-						m_Player.SoundBank.Play("PistolShot3", volumeDelta: 1f, pitchDelta: pitch);
+						m_Player.SoundBank.Play("PistolShot3", volume: 1f, pitch: pitch);
 						break;
 				}
 

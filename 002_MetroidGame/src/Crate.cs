@@ -39,7 +39,7 @@ namespace MetroidGame
             m_Entity           = new Entity2dComponent();
             m_Entity.IsStatic  = true;
             m_Entity.Shape     = new BoxShape2d(Vector2.Zero, Tile.SIZE);
-            m_Entity.DefaultResponse = Collision2dResponse.ResolveFully;
+            m_Entity.DefaultResponse = Collision2dResponse.BlockOther;
             AddComponent(m_Entity);
 
             m_Light                         = new PointSpriteLightComponent();

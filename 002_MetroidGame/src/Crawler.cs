@@ -67,7 +67,7 @@ namespace MetroidGame
 			m_Entity.Shape = new BoxShape2d( Vector2.Zero, Tile.SIZE );
 			// Ignores everything by default; Entity_BeforeCollision opts in to doors and
 			// projectiles only.
-			m_Entity.DefaultResponse = Collision2dResponse.Ignore;
+			m_Entity.DefaultResponse = Collision2dResponse.NotSpecified;
 			m_Entity.PositionSubscribers.Add( new PositionSubscription( m_Sprite ) );
 			m_Entity.OnBeforeCollision = Entity_BeforeCollision;
 			AddComponent( m_Entity );
@@ -75,7 +75,7 @@ namespace MetroidGame
 			ShotTargetEntity = m_Entity;
 
 			ContactDamageEntity = new Entity2dComponent();
-			ContactDamageEntity.DefaultResponse = Collision2dResponse.Trigger;
+			ContactDamageEntity.DefaultResponse = Collision2dResponse.PassThrough;
 			ContactDamageEntity.IsStatic = true;
 			// Built from the body's box before it is shrunk, then scaled to 70%, so a 64x64 body
 			// gives a 44.8x44.8 damage box and touching the crawler's edge does no harm.
@@ -191,8 +191,8 @@ namespace MetroidGame
 		void Entity_BeforeCollision( BeforeCollision2dEventArgs e )
 		{
 			// Doors are the only solid thing it collides with besides its crawl surface.
-			if (e.OtherEntity.Owner is Door1) e.Response = Collision2dResponse.Block;
-			if (e.OtherEntity.Owner is Projectile) e.Response = Collision2dResponse.Trigger;
+			if (e.OtherEntity.Owner is Door1) e.Response = Collision2dResponse.BlockSelf;
+			if (e.OtherEntity.Owner is Projectile) e.Response = Collision2dResponse.PassThrough;
 		}
 
 		/// <summary>

@@ -101,7 +101,7 @@ namespace MetroidGame
             if (m_Sprite == null)
             {
                 m_Sprite = new SpriteComponent();
-                m_Sprite.CoordinateSystem = CoordinateSystem2d.World;
+                m_Sprite.CoordinateSystem = CoordinateSystem2d.WorldPixel;
                 m_Sprite.GroupId = 4;
                 m_Sprite.Size = new Vector2(64.0f, 64.0f);
                 m_Sprite.SourceRectangle = 
@@ -117,7 +117,7 @@ namespace MetroidGame
                 Entity.Box.Size = new Vector2(44.0f, 44.0f);
                 // Exit response lets the ball pass through collisions instead of stopping on them;
                 // contact is still reported for crawling and overlap damage.
-                Entity.DefaultResponse = Collision2dResponse.Exit;
+                Entity.DefaultResponse = Collision2dResponse.PassThrough;
             }
 
             if ( m_Light == null ) 

@@ -11,12 +11,12 @@ namespace MetroidGame
             m_Text = new Text(this);
             m_Text.C.Alpha = 0.8f;
             m_Text.C.Color = Color.White;
-            m_Text.C.CoordinateSystem = CoordinateSystem2d.Screen;
+            m_Text.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             m_Text.C.Font = Content.Load<SpriteFont>("Content/Fonts/SmallFont");
             m_Text.C.GroupId = 0;
             m_Text.C.HorizontalAlignment = TextHorizontalAlignment.Left;
             m_Text.C.IsShadowed = true;
-            // Fixed screen position near the bottom-left; CoordinateSystem2d.Screen keeps it from
+            // Fixed screen position near the bottom-left; CoordinateSystem2d.ScreenAlignedWorldPixel keeps it from
             // scrolling with the camera.
             m_Text.C.Position = new Vector2(24f, 864f);
             m_Text.C.Size = 14f;

@@ -46,7 +46,7 @@ namespace MetroidGame
 
 						// An open door lets everything through; the roof entity stays solid either
 						// way.
-						MainEntity.DefaultResponse = Collision2dResponse.None;
+						MainEntity.DefaultResponse = Collision2dResponse.PassThrough;
 						// Opening restarts the hold-open countdown that OnUpdate uses.
 						m_OpenTimer = 0f;
 					}
@@ -56,7 +56,7 @@ namespace MetroidGame
 						m_Sprite.CurrentAnimation.QueuedAnimation = m_Sprite.Animations["Closed"];
 						m_Sprite.CurrentAnimation.Play();
 
-						MainEntity.DefaultResponse = Collision2dResponse.Reflect;
+						MainEntity.DefaultResponse = Collision2dResponse.BlockOther;
 					}
 				}
 			}
@@ -76,7 +76,7 @@ namespace MetroidGame
 
 			m_Sprite = Nearest<SpriteBankComponent>().TakeLit("Door1");
 			m_Sprite.TopLeft = Vector2.Zero;
-			m_Sprite.GroupId = (int)MetroidGameComponentGroup.Tiles;
+			m_Sprite.GroupId = (int)DrawGroup.Background;
 			m_Sprite.CurrentAnimation = m_Sprite.Animations["Closed"];
 			m_Sprite.CurrentAnimation.Play();
 			// The door texture holds both sides next to each other in 96-pixel columns, left side
@@ -91,7 +91,7 @@ namespace MetroidGame
 			MainEntity = new Entity2dComponent();
 			MainEntity.IsStatic = true;
 			MainEntity.Shape = new BoxShape2d(Vector2.Zero, Tile.SIZE);
-			MainEntity.DefaultResponse = Collision2dResponse.Reflect;
+			MainEntity.DefaultResponse = Collision2dResponse.BlockOther;
 			MainEntity.OnAfterCollision = MainEntity_AfterCollision;
 
 			AddComponent(MainEntity);
@@ -100,7 +100,7 @@ namespace MetroidGame
 			RoofEntity.IsStatic = true;
 			// The roof covers only the top 30 percent of a tile.
 			RoofEntity.Shape = new BoxShape2d(Vector2.Zero, Tile.SIZE * new Vector2(1f, 0.3f));
-			RoofEntity.DefaultResponse = Collision2dResponse.Reflect;
+			RoofEntity.DefaultResponse = Collision2dResponse.BlockOther;
 
 			AddComponent(RoofEntity);
 		}
@@ -154,7 +154,7 @@ namespace MetroidGame
 		public void DoTilesetPreparation()
 		{
 			// Tileset preview: shown as UI, with collisions and updates turned off.
-			m_Sprite.GroupId = (int)MetroidGameComponentGroup.Text;
+			m_Sprite.GroupId = (int)DrawGroup.TilesetGeneration;
 			m_Sprite.UseCameraPositioning = false;
 			MainEntity.IsEnabled = false;
 			RoofEntity.IsEnabled = false;

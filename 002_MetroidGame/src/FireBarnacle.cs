@@ -82,7 +82,7 @@ namespace MetroidGame
             m_Entity = new Entity2dComponent();
             m_Entity.IsStatic = false;
             m_Entity.Shape = new BoxShape2d(Vector2.Zero, new Vector2(32f, 38f));
-            m_Entity.DefaultResponse = Collision2dResponse.Freeze;
+            m_Entity.DefaultResponse = Collision2dResponse.BlockOther;
             m_Entity.PositionSubscribers.Add(new PositionSubscription(m_Sprite));
             m_Entity.PositionSubscribers[0].Owner = m_Entity;
             m_Entity.OnBeforeCollision = Entity_BeforeCollision;
@@ -303,11 +303,11 @@ namespace MetroidGame
             // with DoDamage ignoring hits while Closed.
             if (e.OtherEntity.Owner is Projectile && State == EnemyState.Closed)
             {
-                e.Response = Collision2dResponse.TriggerEvents;
+                e.Response = Collision2dResponse.PassThrough;
             }
             else
             {
-                e.Response = Collision2dResponse.Slide;
+                e.Response = Collision2dResponse.BlockOther;
             }
         }
 
@@ -492,9 +492,9 @@ namespace MetroidGame
 
         private void Rotate90Clockwise()
         {
-            m_Entity.Rotate90Clockwise(m_TileCenter);
+            GeometryUtilities.Rotate90Clockwise(m_Entity, m_TileCenter);
             GeometryUtilities.Rotate90Clockwise(m_Sprite, m_TileCenter);
-            m_Light.Rotate90Clockwise(m_TileCenter);
+            GeometryUtilities.Rotate90Clockwise(m_Light, m_TileCenter);
             // The launch offset rotates about the origin because it is relative to the entity.
             GeometryUtilities.Rotate90Clockwise(ref m_LaunchOffset, Vector2.Zero);
             m_Light.Center = m_Entity.Position + m_LaunchOffset;

@@ -6,18 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using TalneTix.GameFramework;
-using TalneTix.GameFramework.Animation;
-using TalneTix.GameFramework.Collision;
-using TalneTix.GameFramework.Effects;
-using TalneTix.GameFramework.Input;
-using TalneTix.GameFramework.Lighting;
-using TalneTix.GameFramework.Particles;
-using TalneTix.GameFramework.PostProcessing;
-using TalneTix.GameFramework.Sound;
-using TalneTix.GameFramework.Tiles;
-using TalneTix.GameFramework.Tweening;
-using TalneTix.GameFramework.UserInterface;
-using TalneTix.GameFramework.Utility;
 
 namespace MetroidGame
 {

@@ -9,6 +9,22 @@ namespace MetroidGame
     public static class GameUtilities
     {
         /// <summary>
+        /// The game state held by the root object, or null when the object is not attached to it.
+        /// </summary>
+        public static GameStateComponent GameState(this GameObject gameObject)
+        {
+            return gameObject.Nearest<GameStateComponent>();
+        }
+
+        /// <summary>
+        /// The saved state held by the root object, or null when the object is not attached to it.
+        /// </summary>
+        public static SavedStateComponent SavedState(this GameObject gameObject)
+        {
+            return gameObject.Nearest<SavedStateComponent>();
+        }
+
+        /// <summary>
         /// Examines the gameObject's parent to determine if it is in a room.  If it is, and the room does not match the room that the given worldPosition is in, then remove it from the world and attach it to the new room.
         /// </summary>
         public static void ChangeRoomsIfNeeded(GameObject gameObject, Vector2 worldPosition)
@@ -74,21 +90,21 @@ namespace MetroidGame
             // -0.707).
             switch (facingDirection)
             {
-                case FacingDirection.North:
+                case FacingDirection.Up:
                     return new Vector2(0f, -1f);
-                case FacingDirection.NorthEast:
+                case FacingDirection.UpperRight:
                     return new Vector2((float)Math.Cos(Math.PI * 0.25f), (float)-Math.Sin(Math.PI * 0.25f));
-                case FacingDirection.East:
+                case FacingDirection.Right:
                     return new Vector2(1f, 0f);
-                case FacingDirection.SouthEast:
+                case FacingDirection.LowerRight:
                     return new Vector2((float)Math.Cos(Math.PI * -0.25f), (float)-Math.Sin(Math.PI * -0.25f));
-                case FacingDirection.South:
+                case FacingDirection.Down:
                     return new Vector2(0f, 1f);
-                case FacingDirection.SouthWest:
+                case FacingDirection.LowerLeft:
                     return new Vector2((float)Math.Cos(Math.PI * 0.25f + Math.PI), (float)-Math.Sin(Math.PI * 0.25f + Math.PI));
-                case FacingDirection.West:
+                case FacingDirection.Left:
                     return new Vector2(-1f, 0f);
-                case FacingDirection.NorthWest:
+                case FacingDirection.UpperLeft:
                     return new Vector2((float)Math.Cos(Math.PI * -0.25f + Math.PI), (float)-Math.Sin(Math.PI * -0.25f + Math.PI));
             }
 

@@ -57,7 +57,7 @@ namespace MetroidGame
             for (int j = 0; j < 15; j++)
             {
                 var cell = this.SpriteBank.Take("HudEnergyCell");
-                cell.CoordinateSystem = CoordinateSystem2d.Normalized;
+                cell.CoordinateSystem = CoordinateSystem2d.Homogenous;
                 cell.Position = cellPosition + new Vector2(0.02668f * j, 0f);
                 cell.Size = new Vector2(0.0175f, 0.0301f);
                 cell.Play("Empty");

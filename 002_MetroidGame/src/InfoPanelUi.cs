@@ -97,7 +97,7 @@ namespace MetroidGame
       m_GameState = this.GameState();
 
       m_Background = new Sprite(this);
-      m_Background.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_Background.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_Background.C.GroupId = 0;
       m_Background.C.Size = new Vector2(276, 311);
       m_Background.C.Texture = Content.Load<Texture2D>("Content/Textures/ItemInfoPanel");
@@ -121,7 +121,7 @@ namespace MetroidGame
 
       m_ItemTitle = new Text(m_ItemInfoGroup);
       m_ItemTitle.C.Color = Color.White;
-      m_ItemTitle.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_ItemTitle.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_ItemTitle.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_ItemTitle.C.GroupId = 0;
       m_ItemTitle.C.HorizontalAlignment = TextHorizontalAlignment.Left;
@@ -130,7 +130,7 @@ namespace MetroidGame
 
       m_ItemDescription = new Text(m_ItemInfoGroup);
       m_ItemDescription.C.Color = Color.White;
-      m_ItemDescription.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_ItemDescription.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_ItemDescription.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_ItemDescription.C.GroupId = 0;
       m_ItemDescription.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -139,7 +139,7 @@ namespace MetroidGame
 
       m_ItemTypeText = new Text(m_ItemInfoGroup);
       m_ItemTypeText.C.Color = Color.White;
-      m_ItemTypeText.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_ItemTypeText.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_ItemTypeText.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_ItemTypeText.C.GroupId = 0;
       m_ItemTypeText.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -148,7 +148,7 @@ namespace MetroidGame
 
       m_QuantityText = new Text(m_ItemInfoGroup);
       m_QuantityText.C.Color = Color.White;
-      m_QuantityText.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_QuantityText.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_QuantityText.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_QuantityText.C.GroupId = 0;
       m_QuantityText.C.HorizontalAlignment = TextHorizontalAlignment.Right;
@@ -157,7 +157,7 @@ namespace MetroidGame
 
       m_UiSheet = Content.Load<SpriteSheet>("Content/SpriteSheets/UiElements");
       m_BottomIcon = new Sprite(m_ItemInfoGroup);
-      m_BottomIcon.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_BottomIcon.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_BottomIcon.C.GroupId = 0;
       m_BottomIcon.C.Size = new Vector2(21, 21);
       m_BottomIcon.C.Texture = m_UiSheet.Texture;
@@ -181,7 +181,7 @@ namespace MetroidGame
 
       m_IngredientText1 = new Text(m_RecipeInfoGroup);
       m_IngredientText1.C.Color = Color.White;
-      m_IngredientText1.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_IngredientText1.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_IngredientText1.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_IngredientText1.C.GroupId = 0;
       m_IngredientText1.C.HorizontalAlignment = TextHorizontalAlignment.Left;
@@ -189,7 +189,7 @@ namespace MetroidGame
       m_IngredientText1.C.Size = 19;
       m_IngredientText2 = new Text(m_RecipeInfoGroup);
       m_IngredientText2.C.Color = Color.White;
-      m_IngredientText2.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_IngredientText2.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_IngredientText2.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_IngredientText2.C.GroupId = 0;
       m_IngredientText2.C.HorizontalAlignment = TextHorizontalAlignment.Left;
@@ -197,7 +197,7 @@ namespace MetroidGame
       m_IngredientText2.C.Size = 19;
       m_IngredientText3 = new Text(m_RecipeInfoGroup);
       m_IngredientText3.C.Color = Color.White;
-      m_IngredientText3.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_IngredientText3.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_IngredientText3.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_IngredientText3.C.GroupId = 0;
       m_IngredientText3.C.HorizontalAlignment = TextHorizontalAlignment.Left;
@@ -205,7 +205,7 @@ namespace MetroidGame
       m_IngredientText3.C.Size = 19;
       m_ResultText = new Text(m_RecipeInfoGroup);
       m_ResultText.C.Color = Color.White;
-      m_ResultText.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_ResultText.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_ResultText.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_ResultText.C.GroupId = 0;
       m_ResultText.C.HorizontalAlignment = TextHorizontalAlignment.Left;
@@ -214,7 +214,7 @@ namespace MetroidGame
 
       m_Plus1 = new Text(m_RecipeInfoGroup);
       m_Plus1.C.Color = Color.White;
-      m_Plus1.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_Plus1.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_Plus1.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_Plus1.C.GroupId = 0;
       m_Plus1.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -223,7 +223,7 @@ namespace MetroidGame
       m_Plus1.C.TextBuilder.Append("+");
       m_Plus2 = new Text(m_RecipeInfoGroup);
       m_Plus2.C.Color = Color.White;
-      m_Plus2.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_Plus2.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_Plus2.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
       m_Plus2.C.GroupId = 0;
       m_Plus2.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -232,7 +232,7 @@ namespace MetroidGame
       m_Plus2.C.TextBuilder.Append("+");
 
       m_EqualsLine = new Sprite(m_RecipeInfoGroup);
-      m_EqualsLine.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_EqualsLine.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_EqualsLine.C.GroupId = 0;
       m_EqualsLine.C.Size = new Vector2(233, 6);
       m_EqualsLine.C.Texture = m_UiSheet.Texture;
@@ -242,7 +242,7 @@ namespace MetroidGame
       // The X is drawn at quarter opacity over a 48 by 48 icon, so the crossed-out item stays
       // readable underneath.
       m_Ingredient1X.C.Alpha = 0.25f;
-      m_Ingredient1X.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_Ingredient1X.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_Ingredient1X.C.GroupId = 0;
       m_Ingredient1X.C.Size = new Vector2(48, 48);
       m_Ingredient1X.C.Texture = m_UiSheet.Texture;
@@ -250,7 +250,7 @@ namespace MetroidGame
       m_Ingredient1X.C.Visible = false;
       m_Ingredient2X = new Sprite(m_RecipeInfoGroup);
       m_Ingredient2X.C.Alpha = 0.25f;
-      m_Ingredient2X.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_Ingredient2X.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_Ingredient2X.C.GroupId = 0;
       m_Ingredient2X.C.Size = new Vector2(48, 48);
       m_Ingredient2X.C.Texture = m_UiSheet.Texture;
@@ -258,7 +258,7 @@ namespace MetroidGame
       m_Ingredient2X.C.Visible = false;
       m_Ingredient3X = new Sprite(m_RecipeInfoGroup);
       m_Ingredient3X.C.Alpha = 0.25f;
-      m_Ingredient3X.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_Ingredient3X.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_Ingredient3X.C.GroupId = 0;
       m_Ingredient3X.C.Size = new Vector2(48, 48);
       m_Ingredient3X.C.Texture = m_UiSheet.Texture;
@@ -268,7 +268,7 @@ namespace MetroidGame
       // recipe can't be made yet.
       m_ResultX = new Sprite(m_RecipeInfoGroup);
       m_ResultX.C.Alpha = 0.25f;
-      m_ResultX.C.CoordinateSystem = CoordinateSystem2d.Screen;
+      m_ResultX.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
       m_ResultX.C.GroupId = 0;
       m_ResultX.C.Size = new Vector2(48, 48);
       m_ResultX.C.Texture = m_UiSheet.Texture;

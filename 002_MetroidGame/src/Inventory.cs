@@ -61,7 +61,7 @@ namespace MetroidGame
         public static List<Item> Quickslots = new List<Item>(5) { null, null, null, null, null };
 
         /// <summary>
-        /// Equippables are added and equipped at once; usables that form a new entry also take a
+        /// Equippables are added and equipped at once; wieldables that form a new entry also take a
         /// free quickslot and become wielded.
         /// </summary>
         public static void Add(Item item)
@@ -72,7 +72,7 @@ namespace MetroidGame
                 Items.Add(item);
                 item.IsEquipped = true;
             }
-            else if (item.Type == MetroidGame.ItemType.Usable)
+            else if (item.Type == MetroidGame.ItemType.Wieldable)
             {
                 if (item.Quantity == null)
                     Items.Add(item);

@@ -40,7 +40,7 @@ namespace MetroidGame
                 var numeral = new Text(this);
                 numeral.C.Color = new Color(0.5f, 0.5f, 0.5f);
                 numeral.C.Alpha = 0.9f;
-                numeral.C.CoordinateSystem = CoordinateSystem2d.Ui;
+                numeral.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
                 numeral.C.Font = Content.Load<SpriteFont>("Content/Fonts/SmallFont");
                 numeral.C.GroupId = 0;
                 numeral.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -56,7 +56,7 @@ namespace MetroidGame
                 // The active item backing appears to the right of the quickslots.
                 var gfxRects = Content.Load<SpriteSheet>("Content/SpriteSheets/UiElements");
                 m_ActiveBackground = new Sprite(this);
-                m_ActiveBackground.C.CoordinateSystem = CoordinateSystem2d.Ui;
+                m_ActiveBackground.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
                 m_ActiveBackground.C.GroupId = 0;
                 // 363 is past the five slots: 4 * 67 = 268 plus the slot width.
                 m_ActiveBackground.C.Position = POSITION + new Vector2(363, -1);
@@ -176,7 +176,7 @@ namespace MetroidGame
                         SoundBank.Play("MenuDisabledTone");
                     }
                 }
-                else if (item.Type == ItemType.Weapon)
+                else if (item.Type == ItemType.Wieldable)
                 {
                     // Re-selecting the wielded weapon does nothing and plays no sound.
                     if (Inventory.WieldedItem != item)

@@ -83,7 +83,7 @@ namespace MetroidGame
 		/// IsEquipped is reset to null for each take, so pooled items start neither equipped nor
 		/// unequipped.
 		/// </summary>
-		public static T Take<T>(int? quantity) where T: Item, new()
+		public static T Take<T>(int? quantity = null) where T: Item, new()
 		{
 			T tThis = ObjectPool.Take<T>();
 			tThis.Quantity = quantity;

@@ -5,7 +5,6 @@ namespace MetroidGame
 
     using TalneTix.GameFramework;
 
-    public interface IItemDrop { }
     public class ItemDrop<T> : GameObject, IPooledObject, IItemDrop where T : Item
     {
         protected Coroutine c_AvailabilityDelay;

@@ -134,7 +134,7 @@ namespace MetroidGame
             m_QuickslotHintText = new Text(this);
             m_QuickslotHintText.C.Alpha = 0.5f;
             m_QuickslotHintText.C.Color = Color.White;
-            m_QuickslotHintText.C.CoordinateSystem = CoordinateSystem2d.ScreenSpace;
+            m_QuickslotHintText.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             m_QuickslotHintText.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
             m_QuickslotHintText.C.GroupId = 0;
             m_QuickslotHintText.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -335,9 +335,9 @@ namespace MetroidGame
                             }
                         }
                     }
-                    else if ( selectedItem.Type == ItemType.Usable )
+                    else if ( selectedItem.Type == ItemType.Wieldable )
                     {
-                        // Usable items become the wielded item. The grid marks it with a
+                        // Wieldable items become the wielded item. The grid marks it with a
                         // background highlight each frame.
                         Inventory.WieldedItem = selectedItem;
                         InfoPanel.ShowItem(selectedItem);

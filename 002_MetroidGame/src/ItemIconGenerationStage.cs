@@ -23,11 +23,11 @@ namespace MetroidGame
             // render the "color" and "normal" buffers
             m_Graphics.SetRenderTarget(RenderTargets.ItemIconColorBuffer);
             m_Graphics.Clear(Color.Transparent);
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, (int)MetroidRenderGroup.ItemIcon);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, (int)DrawGroup.ItemIconGeneration);
 
             m_Graphics.SetRenderTarget(RenderTargets.ItemIconNormalBuffer);
             m_Graphics.Clear(Color.Transparent);
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Normal, (int)MetroidRenderGroup.ItemIcon);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Normal, (int)DrawGroup.ItemIconGeneration);
 
             // render the "lighting" buffer -- will be basically just the lights but will not blend them onto the other buffers
             m_Graphics.SetRenderTarget(RenderTargets.ItemIconTempBuffer);
@@ -39,7 +39,7 @@ namespace MetroidGame
                 gameTime, 
                 RenderTargets.ItemIconColorBuffer,
                 RenderTargets.ItemIconNormalBuffer,
-                (int)MetroidRenderGroup.ItemIcon);
+                (int)DrawGroup.ItemIconGeneration);
 
             // last step -- apply the drop shadow shader effect and write output to the item icon output buffer
             m_Graphics.SetRenderTarget(RenderTargets.ItemIconOutputBuffer);

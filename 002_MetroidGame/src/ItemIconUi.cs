@@ -185,7 +185,7 @@ namespace MetroidGame
             if (m_Sprite == null)
             {
                 m_Sprite = new SpriteComponent();
-                m_Sprite.CoordinateSystem = CoordinateSystem2d.ScreenPixels;
+                m_Sprite.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
                 m_Sprite.GroupId = 0;
                 m_Sprite.Texture = ItemIconsTexture;
                 m_Sprite.SourceRectangle = ReferenceSheet.SourceRectangle(0);
@@ -197,7 +197,7 @@ namespace MetroidGame
             {
                 m_QuantityText = new TextComponent();
                 m_QuantityText.Color = Color.White;
-                m_QuantityText.CoordinateSystem = CoordinateSystem2d.ScreenPixels;
+                m_QuantityText.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
                 // Content from the given parent is only used to load assets here.
                 m_QuantityText.Font = temporaryParent.Content.Load<SpriteFont>("Content/Fonts/SmallFont");
                 m_QuantityText.GroupId = 0;
@@ -212,7 +212,7 @@ namespace MetroidGame
                 m_UiSheet = temporaryParent.Content.Load<SpriteSheet>("Content/SpriteSheets/UiElements");
 
                 m_CornerIcon = new SpriteComponent();
-                m_CornerIcon.CoordinateSystem = CoordinateSystem2d.ScreenPixels;
+                m_CornerIcon.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
                 m_CornerIcon.GroupId = 0;
                 m_CornerIcon.Texture = m_UiSheet.Texture;
                 m_CornerIcon.SourceRectangle = m_UiSheet.SourceRectangle("ItemEquippedIcon");

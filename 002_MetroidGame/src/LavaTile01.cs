@@ -27,7 +27,7 @@ namespace MetroidGame
             m_Entity = new Entity2dComponent();
             m_Entity.IsStatic = true;
             m_Entity.Shape = new BoxShape2d(Vector2.Zero, Tile.SIZE);
-            m_Entity.DefaultResponse = Collision2dResponse.Overlap;
+            m_Entity.DefaultResponse = Collision2dResponse.PassThrough;
             m_Entity.OnOverlapBegin = Entity_OverlapBegin;
             m_Entity.OnOverlapEnd = Entity_OverlapEnd;
             AddComponent(m_Entity);
@@ -78,14 +78,14 @@ namespace MetroidGame
                 sprite.FlipHorizontally = false;
                 sprite.Play("BlendBottom");
             }
-            else if (direction == FacingDirection.BottomLeft)
+            else if (direction == FacingDirection.LowerLeft)
             {
                 sprite.TopLeft.X -= Tile.SIZE.X;
                 sprite.TopLeft.Y += Tile.SIZE.Y;
                 sprite.FlipHorizontally = false;
                 sprite.Play("BlendCorner");
             }
-            else if (direction == FacingDirection.BottomRight)
+            else if (direction == FacingDirection.LowerRight)
             {
                 sprite.TopLeft.X += Tile.SIZE.X;
                 sprite.TopLeft.Y += Tile.SIZE.Y;
@@ -116,13 +116,13 @@ namespace MetroidGame
             if (!(GetNeighbor(-1, 0) is LavaTile01))
             {
                 AddSideBlend(FacingDirection.Left);
-                AddSideBlend(FacingDirection.BottomLeft);
+                AddSideBlend(FacingDirection.LowerLeft);
             }
 
             if (!(GetNeighbor(1, 0) is LavaTile01))
             {
                 AddSideBlend(FacingDirection.Right);
-                AddSideBlend(FacingDirection.BottomRight);
+                AddSideBlend(FacingDirection.LowerRight);
             }
 
             AddSideBlend(FacingDirection.Down);

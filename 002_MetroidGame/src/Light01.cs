@@ -47,7 +47,7 @@ namespace MetroidGame
             AddComponent(m_Light);
             
             m_GlowSprite = new Sprite(this);
-            m_GlowSprite.C.CoordinateSystem = CoordinateSystem2d.World;
+            m_GlowSprite.C.CoordinateSystem = CoordinateSystem2d.WorldPixel;
             m_GlowSprite.C.GroupId = 4;
             m_GlowSprite.C.UseCameraPositioning = true;
             m_GlowSprite.C.Texture = GetContentManager().Load<Texture2D>(@"Content/Textures/Light01Glow");
@@ -78,8 +78,8 @@ namespace MetroidGame
 
         private void UpdateLightPosition()
         {
-            m_Light.Center(m_Sprite);
-            m_GlowSprite.C.Center(m_Sprite);
+            GeometryUtilities.Center(m_Light, m_Sprite);
+            GeometryUtilities.Center(m_GlowSprite.C, m_Sprite);
         }
 
         #region Interface implementations.

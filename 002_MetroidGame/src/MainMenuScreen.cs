@@ -9,18 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using TalneTix.GameFramework;
-using TalneTix.GameFramework.Animation;
-using TalneTix.GameFramework.Collision;
-using TalneTix.GameFramework.Effects;
-using TalneTix.GameFramework.Input;
-using TalneTix.GameFramework.Lighting;
-using TalneTix.GameFramework.Particles;
-using TalneTix.GameFramework.PostProcessing;
-using TalneTix.GameFramework.Sound;
-using TalneTix.GameFramework.Tiles;
-using TalneTix.GameFramework.Tweening;
-using TalneTix.GameFramework.UserInterface;
-using TalneTix.GameFramework.Utility;
 
 namespace MetroidGame
 {
@@ -158,9 +146,9 @@ namespace MetroidGame
 			// Input stays off while another screen is on top, while transitioning in below
 			// halfway, and otherwise until fully transitioned.
 			if (!m_Screen.IsOnTop ||
-					(m_Screen.TransitionState == ScreenTransitionState.TransitioningIn
+					(m_Screen.TransitionState == ScreenTransitionState.TransitioningOn
 							&& m_Screen.TransitionPosition < 0.5f) ||
-					(m_Screen.TransitionState != ScreenTransitionState.TransitioningIn
+					(m_Screen.TransitionState != ScreenTransitionState.TransitioningOn
 							&& m_Screen.TransitionPosition < 1.0f))
 			{
 				Find<InputHandlerComponent>().IsActive = false;

@@ -36,7 +36,7 @@ namespace MetroidGame
             PausePopup = NearestObject<PausePopup>();
 
             BorderSprite = new Sprite(this);
-            BorderSprite.C.CoordinateSystem = CoordinateSystem2d.Screen;
+            BorderSprite.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             BorderSprite.C.GroupId = 0; // UI Stage
             BorderSprite.C.Texture = Content.Load<Texture2D>("GameFrameworkContent/Textures/1PixelWhite");
             BorderSprite.C.Tint = new Vector4(0.2f, 0.2f, 0.2f, 1);
@@ -45,7 +45,7 @@ namespace MetroidGame
             BorderSprite.C.Visible = false;
 
             MapSprite = new Sprite(this);
-            MapSprite.C.CoordinateSystem = CoordinateSystem2d.Screen;
+            MapSprite.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             MapSprite.C.GroupId = 0; // UI Stage
             MapSprite.C.Texture = RenderTargets.Automap;
             // The map is inset 2 pixels on each side so the grey border shows as a 2-pixel frame.
@@ -55,7 +55,7 @@ namespace MetroidGame
 
             SpriteSheet uiElementsSheet = Content.Load<SpriteSheet>("Content/SpriteSheets/UiElements");
             HereSprite = new Sprite(this);
-            HereSprite.C.CoordinateSystem = CoordinateSystem2d.Screen;
+            HereSprite.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             HereSprite.C.GroupId = 0; // UI Stage
             HereSprite.C.Size = new Vector2(6, 6);
             HereSprite.C.Texture = uiElementsSheet.Texture;

@@ -64,6 +64,13 @@ namespace MetroidGame
         Text
     }
 
+    public enum FootstepSoundIndex
+    {
+        Footstep01 = 1,
+        Footstep02 = 2,
+        Footstep03 = 3
+    }
+
     public enum ItemType
     {
         Wieldable, Usable, Equippable, IngredientOnly, Instant

@@ -43,7 +43,7 @@ namespace MetroidGame
 			AddComponent( new UpdateableComponent( OnUpdate ) );
 
 			m_Panel = new Sprite( this );
-			m_Panel.C.CoordinateSystem = CoordinateSystem2d.Normalized;
+			m_Panel.C.CoordinateSystem = CoordinateSystem2d.Homogenous;
 			m_Panel.C.Alpha = PANEL_ALPHA;
 			m_Panel.C.GroupId = 0;
 			m_Panel.C.Position = new Vector2( 0.5f, 0.5f );
@@ -52,7 +52,7 @@ namespace MetroidGame
 
 			m_Title = new Text( this );
 			m_Title.C.Color = Color.White;
-			m_Title.C.CoordinateSystem = CoordinateSystem2d.Normalized;
+			m_Title.C.CoordinateSystem = CoordinateSystem2d.Homogenous;
 			m_Title.C.Font = GetContentManager().Load<SpriteFont>( "Content/Fonts/HudFont" );
 			m_Title.C.GroupId = 0;
 			m_Title.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -109,11 +109,11 @@ namespace MetroidGame
 			// fully opaque.
 			m_Panel!.C.Alpha = transitionPosition * PANEL_ALPHA;
 			m_Title!.C.Alpha = transitionPosition;
-			if (m_Screen!.TransitionState == ScreenTransitionState.TransitionOn)
+			if (m_Screen!.TransitionState == ScreenTransitionState.TransitioningOn)
 			{
 				m_Menu!.TransitionOn();
 			}
-			else if (m_Screen.TransitionState == ScreenTransitionState.TransitionOff)
+			else if (m_Screen.TransitionState == ScreenTransitionState.TransitioningOff)
 			{
 				m_Menu!.TransitionOff();
 			}

@@ -45,7 +45,7 @@ namespace MetroidGame
 
             //background
             m_Panel = new Sprite(this);
-            m_Panel.C.CoordinateSystem = CoordinateSystem2d.TopLeft;
+            m_Panel.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             m_Panel.C.GroupId = 0;
             m_Panel.C.Position = new Vector2(146, 246);
             m_Panel.C.Size = new Vector2(1215, 479);
@@ -54,7 +54,7 @@ namespace MetroidGame
 
             //tabs
             m_Tabs = new Sprite(this);
-            m_Tabs.C.CoordinateSystem = CoordinateSystem2d.TopLeft;
+            m_Tabs.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             m_Tabs.C.GroupId = 0;
             m_Tabs.C.Position = new Vector2(146, 203);
             m_Tabs.C.Size = new Vector2(464, 45);
@@ -65,10 +65,10 @@ namespace MetroidGame
             m_TabHintInventory = new Text(this);
             // Alpha of 1 out of 255, so the hint letters start out almost invisible.
             m_TabHintInventory.C.Color = new Color(104, 104, 104, 1);
-            m_TabHintInventory.C.CoordinateSystem = CoordinateSystem2d.TopLeft;
+            m_TabHintInventory.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             m_TabHintInventory.C.Font = Content.Load<SpriteFont>(@"Content/Fonts/SmallFont");
             m_TabHintInventory.C.GroupId = 0;
-            m_TabHintInventory.C.HorizontalAlignment = TextHorizontalAlignment.Middle;
+            m_TabHintInventory.C.HorizontalAlignment = TextHorizontalAlignment.Center;
             // Hint offsets are measured from the tab strip's top-left, placing each letter over
             // its tab.
             m_TabHintInventory.C.Position = m_Tabs.C.Position + new Vector2(152, 2);
@@ -77,20 +77,20 @@ namespace MetroidGame
 
             m_TabHintMap = new Text(this);
             m_TabHintMap.C.Color = m_TabHintInventory.C.Color;
-            m_TabHintMap.C.CoordinateSystem = CoordinateSystem2d.TopLeft;
+            m_TabHintMap.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             m_TabHintMap.C.Font = m_TabHintInventory.C.Font;
             m_TabHintMap.C.GroupId = 0;
-            m_TabHintMap.C.HorizontalAlignment = TextHorizontalAlignment.Middle;
+            m_TabHintMap.C.HorizontalAlignment = TextHorizontalAlignment.Center;
             m_TabHintMap.C.Position = m_Tabs.C.Position + new Vector2(297, 2);
             m_TabHintMap.C.Size = 16.0f;
             m_TabHintMap.C.TextBuilder.Append(@"M");
 
             m_TabHintOptions = new Text(this);
             m_TabHintOptions.C.Color = m_TabHintInventory.C.Color;
-            m_TabHintOptions.C.CoordinateSystem = CoordinateSystem2d.TopLeft;
+            m_TabHintOptions.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             m_TabHintOptions.C.Font = m_TabHintInventory.C.Font;
             m_TabHintOptions.C.GroupId = 0;
-            m_TabHintOptions.C.HorizontalAlignment = TextHorizontalAlignment.Middle;
+            m_TabHintOptions.C.HorizontalAlignment = TextHorizontalAlignment.Center;
             m_TabHintOptions.C.Position = m_Tabs.C.Position + new Vector2(453, 2);
             m_TabHintOptions.C.Size = 16.0f;
             m_TabHintOptions.C.TextBuilder.Append(@"O");

@@ -57,9 +57,9 @@ namespace MetroidGame
 				Add(m_Sprite);
 				Entity.PositionSubscribers.Add(new PositionSubscription(m_Sprite));
 
-				// Overlap lets the bullet report hits on solid objects instead of being pushed
-				// back by them.
-				Entity.DefaultResponse = Collision2dResponse.Overlap; // No matter what, we want to know where the bullet hits, even if it's an impassable object
+				// Solid objects stop the bullet, so the hit is reported at the point of contact
+				// with contact sides set, and the object's after-collision event fires.
+				Entity.DefaultResponse = Collision2dResponse.BlockSelf; // No matter what, we want to know where the bullet hits, even if it's an impassable object
 				FaceLeft();
 			}
 

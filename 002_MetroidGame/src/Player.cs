@@ -158,7 +158,7 @@ namespace MetroidGame {
             // Overlap response means the detector only reports what it touches and never pushes
             // anything.
             DetectorArea = new Entity2dComponent {
-                DefaultResponse = Collision2dResponse.Overlap,
+                DefaultResponse = Collision2dResponse.PassThrough,
                 IsStatic = false,
                 OnlyInteractWithStatic = false,
                 OnOverlapBegin = DetectorArea_OverlapBegin,

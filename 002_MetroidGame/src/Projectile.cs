@@ -79,22 +79,22 @@ namespace MetroidGame
             // Player or Projectile could have been deleted in the current frame.
             if (Parent == null)
             {
-                e.Response = Collision2dResponse.None;
+                e.Response = Collision2dResponse.PassThrough;
             }
             else if (
                 e.OtherEntity.Owner is Projectile ||
                 e.OtherEntity.Owner is ItemPickup ||
                 e.OtherEntity.Owner is IItemDrop)
             {
-                e.Response = Collision2dResponse.None;
+                e.Response = Collision2dResponse.PassThrough;
             }
             else if (IsFromPlayer && e.OtherEntity.Owner is Player)
             {
-                e.Response = Collision2dResponse.None;
+                e.Response = Collision2dResponse.PassThrough;
             }
             else if (!IsFromPlayer && e.OtherEntity.Owner is Enemy)
             {
-                e.Response = Collision2dResponse.None;
+                e.Response = Collision2dResponse.PassThrough;
             }
         }
 

@@ -40,7 +40,7 @@ namespace MetroidGame
             Automap = new RenderTarget2D(graphics, 
                 (int)((World.SIZE.X + 2) * AutomapCell.SIZE.X), 
                 (int)((World.SIZE.Y + 2) * AutomapCell.SIZE.Y),
-                DebugSettings.TileDisplayResolution < 48);
+                DebugSettings.TileDisplayResolution < 48, SurfaceFormat.Color, DepthFormat.None);
 
             // Tileset buffers exist only with debug commands enabled and stay null otherwise.
             if (DebugSettings.DebugCommandsEnabled)

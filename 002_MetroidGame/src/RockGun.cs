@@ -44,16 +44,16 @@ namespace MetroidGame
 			rock.Entity.Position = e.MuzzlePosition;
 			switch (e.MuzzleDirection)
 			{
-				case FacingDirection.North:
+				case FacingDirection.Up:
 					rock.Entity.Velocity = UP_VELOCITY;
 					break;
 
-				case FacingDirection.South:
+				case FacingDirection.Down:
 					rock.Entity.Velocity = DOWN_VELOCITY;
 					break;
 
-				case FacingDirection.East:
-				case FacingDirection.West:
+				case FacingDirection.Right:
+				case FacingDirection.Left:
 					rock.Entity.Velocity = SIDE_VELOCITY;
 					break;
 			}

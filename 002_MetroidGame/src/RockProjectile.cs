@@ -28,7 +28,7 @@ namespace MetroidGame
                 Entity.PositionSubscribers.Add(new PositionSubscription(m_Sprite));
                 // The rock bounces, keeping 50% of its horizontal and 30% of its vertical speed,
                 // and falls under gravity.
-                Entity.DefaultResponse = Collision2dResponse.Bounce;
+                Entity.DefaultResponse = Collision2dResponse.BlockSelf;
                 Entity.Bounciness = new Vector2(0.5f, 0.3f);
                 Entity.UseGravity = true;
             }

@@ -78,7 +78,7 @@ namespace MetroidGame
 		{
 			DebugHighlight = new Sprite("DebugHighlight", this);
 			DebugHighlight.C.Alpha = 0.25f;
-			DebugHighlight.C.CoordinateSystem = CoordinateSystem2d.World;
+			DebugHighlight.C.CoordinateSystem = CoordinateSystem2d.WorldPixel;
 			DebugHighlight.C.Position = TopLeft;
 			DebugHighlight.C.Size = PIXEL_SIZE;
 			DebugHighlight.C.Texture = Content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("GameFrameworkContent/Textures/1PixelWhite");

@@ -24,12 +24,12 @@ namespace MetroidGame
             m_Graphics.Clear(Color.Transparent);
             // Layer 1 is drawn before layer 0, so layer 0 ends up on top of it in the colour
             // buffer.
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Diffuse, 1);
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Diffuse, 0);
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Diffuse, 2, false);
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Diffuse, 2, true);
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Diffuse, 3, false);
-            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Diffuse, 3, true);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, 1);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, 0);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, 2, false);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, 2, true);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, 3, false);
+            m_RenderManager.DrawLitSprites(gameTime, LitSpriteChannel.Color, 3, true);
             // The normal pass uses the same layer order as the colour pass so both buffers line
             // up.
             m_Graphics.SetRenderTarget(RenderTargets.NormalBuffer);

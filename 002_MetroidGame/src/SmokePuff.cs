@@ -1,10 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using TalneTix.GameFramework;
-using ITimer=TalneTix.GameFramework.ITimer;
-using IUpdateable=TalneTix.GameFramework.IUpdateable;
-using SimpleTimer=TalneTix.GameFramework.SimpleTimer;
-using TimedTaskQueue=TalneTix.GameFramework.TimedTaskQueue;
 
 namespace MetroidGame
 {

@@ -1,9 +1,5 @@
 using Microsoft.Xna.Framework;
 using TalneTix.GameFramework;
-using ITimer=TalneTix.GameFramework.ITimer;
-using IUpdateable=TalneTix.GameFramework.IUpdateable;
-using SimpleTimer=TalneTix.GameFramework.SimpleTimer;
-using TimedTaskQueue=TalneTix.GameFramework.TimedTaskQueue;
 
 namespace MetroidGame
 {
@@ -43,7 +39,7 @@ namespace MetroidGame
             m_Entity.Shape = new BoxShape2d(Vector2.Zero, new Vector2(50, 20));
             // Collisions are ignored by default. Entity_BeforeCollision opts projectiles and doors
             // into specific responses.
-            m_Entity.DefaultResponse = Collision2dResponse.Ignore;
+            m_Entity.DefaultResponse = Collision2dResponse.NotSpecified;
             m_Entity.PositionSubscribers.Add(
                 new PositionSubscription(m_Sprite));
             m_Entity.OnBeforeCollision = Entity_BeforeCollision;
@@ -93,12 +89,12 @@ namespace MetroidGame
             if (e.OtherEntity.Owner is Door1)
             {
                 // Doors are not processed, so the fish passes them.
-                e.Response = Collision2dResponse.DoNotProcess;
+                e.Response = Collision2dResponse.PassThrough;
             }
 
             if (e.OtherEntity.Owner is Projectile)
             {
-                e.Response = Collision2dResponse.Bounce;
+                e.Response = Collision2dResponse.BlockOther;
             }
         }
 

@@ -98,7 +98,7 @@ namespace MetroidGame
 			// Side bullets copy the middle bullet's velocity and add a ±300 push across the firing
 			// axis. East or West shots spread in Y, and vertical shots spread in X.
 			bulletUp.Entity.Velocity = bullet.Entity.Velocity;
-			if (e.MuzzleDirection == FacingDirection.East || e.MuzzleDirection == FacingDirection.West)
+			if (e.MuzzleDirection == FacingDirection.Right || e.MuzzleDirection == FacingDirection.Left)
 				bulletUp.Entity.Velocity.Y -= SIDE_VELOCITY;
 			else
 				bulletUp.Entity.Velocity.X -= SIDE_VELOCITY;
@@ -110,7 +110,7 @@ namespace MetroidGame
 			bulletDn.DistanceLimit = ProjectileRange;
 			bulletDn.Entity.Position = e.MuzzlePosition;
 			bulletDn.Entity.Velocity = bullet.Entity.Velocity;
-			if (e.MuzzleDirection == FacingDirection.East || e.MuzzleDirection == FacingDirection.West)
+			if (e.MuzzleDirection == FacingDirection.Right || e.MuzzleDirection == FacingDirection.Left)
 				bulletDn.Entity.Velocity.Y += SIDE_VELOCITY;
 			else bulletDn.Entity.Velocity.X += SIDE_VELOCITY;
 			m_Player.Add(bulletDn);

@@ -55,7 +55,7 @@ namespace MetroidGame
             Vector2 p2 = new Vector2(955f, 684f);
 
             m_Panel = new Sprite(this);
-            m_Panel.C.CoordinateSystem = CoordinateSystem2d.Normalized;
+            m_Panel.C.CoordinateSystem = CoordinateSystem2d.Homogenous;
             m_Panel.C.Alpha = 0.995f;
             m_Panel.C.GroupId = 0;
             m_Panel.C.Position = new Vector2(0.5f, 0.5f);
@@ -64,7 +64,7 @@ namespace MetroidGame
 
             m_StatsTitle = new Text(this);
             m_StatsTitle.C.Color = Color.White;
-            m_StatsTitle.C.CoordinateSystem = CoordinateSystem2d.Normalized;
+            m_StatsTitle.C.CoordinateSystem = CoordinateSystem2d.Homogenous;
             m_StatsTitle.C.Font = this.GetContentManager().Load<SpriteFont>("Content/Fonts/HudFont");
             m_StatsTitle.C.GroupId = 0;
             m_StatsTitle.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -75,7 +75,7 @@ namespace MetroidGame
 
             m_ItemsTitle = new Text(this);
             m_ItemsTitle.C.Color = Color.White;
-            m_ItemsTitle.C.CoordinateSystem = CoordinateSystem2d.Normalized;
+            m_ItemsTitle.C.CoordinateSystem = CoordinateSystem2d.Homogenous;
             m_ItemsTitle.C.Font = this.GetContentManager().Load<SpriteFont>("Content/Fonts/HudFont");
             m_ItemsTitle.C.GroupId = 0;
             m_ItemsTitle.C.HorizontalAlignment = TextHorizontalAlignment.Center;
@@ -86,7 +86,7 @@ namespace MetroidGame
 
             m_StatsText = new Text(this);
             m_StatsText.C.Color = Color.White;
-            m_StatsText.C.CoordinateSystem = CoordinateSystem2d.Normalized;
+            m_StatsText.C.CoordinateSystem = CoordinateSystem2d.Homogenous;
             m_StatsText.C.Font = this.GetContentManager().Load<SpriteFont>("Content/Fonts/HudFontSmall");
             m_StatsText.C.GroupId = 0;
             m_StatsText.C.HorizontalAlignment = TextHorizontalAlignment.Center;

@@ -124,7 +124,7 @@ namespace MetroidGame
 			m_Entity = new Entity2dComponent();
 			m_Entity.IsStatic = true;
 			m_Entity.Shape = new BoxShape2d( Vector2.Zero, Tile.SIZE );
-			m_Entity.DefaultResponse = Collision2dResponse.Slide;
+			m_Entity.DefaultResponse = Collision2dResponse.BlockOther;
 			AddComponent( m_Entity );
 			if (string.IsNullOrEmpty( blockTextureName ))
 			{

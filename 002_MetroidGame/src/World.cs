@@ -1,9 +1,5 @@
 using Microsoft.Xna.Framework;
 using TalneTix.GameFramework;
-using TalneTix.GameFramework.Collision;
-using TalneTix.GameFramework.Tiles;
-using TalneTix.GameFramework.UserInterface;
-using TalneTix.GameFramework.Utility;
 
 namespace MetroidGame
 {
