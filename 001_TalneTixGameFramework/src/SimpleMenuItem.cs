@@ -247,7 +247,7 @@ namespace TalneTix.GameFramework
          m_Text.Alpha = MathHelper.SmoothStep (0, 1, m_TransitionPosition);
          // Selection alone sets the color, overriding the white assigned in the constructor.
          if (IsSelected)
-            m_Text.Color = new Color (1, 1, 1, 1);
+            m_Text.Color = new Color (1f, 1f, 1f, 1f);
          else
             m_Text.Color = new Color (0.5f, 0.5f, 0.5f, 1);
       }

@@ -29,8 +29,7 @@ namespace MetroidGame
 		{
 			Name = Path.GetFileNameWithoutExtension(corridorTypePath);
 
-			// TrimEnd allows the path to be given with or without a trailing backslash.
-			string infPath = corridorTypePath.TrimEnd('\\') + "\\Metadata.inf";
+			string infPath = Path.Combine(corridorTypePath, "Metadata.inf");
 			if(File.Exists(infPath))
 			{
 				System.Collections.Specialized.StringDictionary dictionary = new System.Collections.Specialized.StringDictionary();

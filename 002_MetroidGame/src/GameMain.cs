@@ -93,12 +93,12 @@ namespace MetroidGame
             RootGameObject.Add(saveState);
             saveState.LoadData();
 
-            SoundBankComponent soundBank = new SoundBankComponent(RootGameObject, @"Content\Audio\Cues.xml");
+            SoundBankComponent soundBank = new SoundBankComponent(RootGameObject, "Content/Audio/Cues.xml");
             RootGameObject.AddComponent(soundBank);
             SoundEffect.DistanceScale = 1000f;
             SoundEffect.DopplerScale = 0f;
 
-            SpriteBankComponent spriteBank = new SpriteBankComponent(RootGameObject, @"Content\Materials\Sprites.xml");
+            SpriteBankComponent spriteBank = new SpriteBankComponent(RootGameObject, "Content/Materials/Sprites.xml");
 
             ItemIconUi.ItemIconsTexture = RootGameObject.Content.Load<Texture2D>("Content/SpriteSheets/ItemUiIcons");
             ItemIconUi.ReferenceSheet = RootGameObject.Content.Load<SpriteSheet>("Content/SpriteSheets/ItemPickups");

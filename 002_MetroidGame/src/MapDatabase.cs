@@ -15,10 +15,10 @@ namespace MetroidGame
         {
             // The whole folder is deleted before copying so definitions removed from the source
             // tree do not linger here. The folder must exist, or Directory.Delete throws.
-            Directory.Delete(@"Content\Maps", true);
+            Directory.Delete("Content/Maps", true);
             DirectoryUtilities.Copy(
-                @"..\..\..\..\Content\Maps",
-                @"Content\Maps");
+                "../../../Content/Maps",
+                "Content/Maps");
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace MetroidGame
             RoomDefinitions.Clear();
             // Layout is Maps\biome\theme\corridor type\*.tmx. Each level of folders becomes one
             // object, which is added both to its parent and to the matching flat list.
-            string[] biomeDirectories = Directory.GetDirectories(@"Content\Maps\");
+            string[] biomeDirectories = Directory.GetDirectories("Content/Maps/");
             foreach (string biomeDirectory in biomeDirectories)
             {
                 var biome = new Biome { Name = Path.GetFileNameWithoutExtension(biomeDirectory) };

@@ -28,9 +28,7 @@ namespace MetroidGame
             // The theme name is the last path segment, taken without its extension.
             Name = Path.GetFileNameWithoutExtension(themePath);
 
-            // Trailing backslashes are trimmed first so the path never ends in a doubled
-            // separator.
-            string metadataFiilePath = themePath.TrimEnd('\\') + "\\Metadata.inf";
+            string metadataFiilePath = Path.Combine(themePath, "Metadata.inf");
 
             // A missing metadata file is allowed; the theme then keeps an empty dictionary and no
             // tint.
