@@ -1,7 +1,9 @@
 namespace MetroidGame
 {
+    using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using TalneTix.GameFramework;
     public static class MapDatabase
     {
@@ -42,25 +44,25 @@ namespace MetroidGame
             RoomDefinitions.Clear();
             // Layout is Maps\biome\theme\corridor type\*.tmx. Each level of folders becomes one
             // object, which is added both to its parent and to the matching flat list.
-            string[] biomeDirectories = Directory.GetDirectories("Content/Maps/");
+            string[] biomeDirectories = SortedPaths(Directory.GetDirectories("Content/Maps/"));
             foreach (string biomeDirectory in biomeDirectories)
             {
                 var biome = new Biome { Name = Path.GetFileNameWithoutExtension(biomeDirectory) };
                 Biomes.Add(biome);
-                string[] themeDirectories = Directory.GetDirectories(biomeDirectory);
+                string[] themeDirectories = SortedPaths(Directory.GetDirectories(biomeDirectory));
                 foreach (string themeDirectory in themeDirectories)
                 {
                     var theme = new Theme(themeDirectory);
                     biome.Add(theme);
                     Themes.Add(theme);
-                    string[] corridorTypeDirectories = Directory.GetDirectories(themeDirectory);
+                    string[] corridorTypeDirectories = SortedPaths(Directory.GetDirectories(themeDirectory));
                     foreach (string corridorTypeDirectory in corridorTypeDirectories)
                     {
                         var corridorType = new CorridorType(corridorTypeDirectory);
                         theme.Add(corridorType);
                         CorridorTypes.Add(corridorType);
 
-                        string[] roomDefinitions = Directory.GetFiles(corridorTypeDirectory, "*.tmx");
+                        string[] roomDefinitions = SortedPaths(Directory.GetFiles(corridorTypeDirectory, "*.tmx"));
                         foreach (string roomDefinition in roomDefinitions)
                         {
                             var roomDef = new RoomDefinition();
@@ -71,6 +73,15 @@ namespace MetroidGame
                     }
                 }
             }
+        }
+    
+        /// <summary>
+        /// The file system lists folders and files in no set order; sorting them keeps a seeded
+        /// world the same on every machine.
+        /// </summary>
+        private static string[] SortedPaths(string[] paths)
+        {
+            return paths.OrderBy(path => path, StringComparer.Ordinal).ToArray();
         }
     }
 }

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Reflection;
+using TalneTix.GameFramework;
+using Xunit;
+
+namespace MetroidGame.Tests.Game
+{
+    /// <summary>
+    /// One running GameMain for the tests of the "Game" collection (the game keeps static state,
+    /// so only one is made): started from the test output folder, like the game from its own,
+    /// with the save file in a fresh home folder.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        public readonly GameMain Game;
+        public readonly string Home;
+
+        public GameFixture()
+        {
+            Home = Path.Combine(Path.GetTempPath(), "MetroidGameTests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Home);
+            Environment.SetEnvironmentVariable("HOME", Home);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Home);
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Game = new GameMain();
+            RunFrames(1);
+        }
+
+        public void RunFrames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Game.RunOneFrame();
+        }
+
+        public T Screen<T>() where T : GameObject
+        {
+            foreach (GameObject screen in Game.ScreenManager.Screens.Children)
+                if (screen is T)
+                    return (T)screen;
+            return null;
+        }
+
+        /// <summary>Calls one of the object's own handlers, as its menu or key would.</summary>
+        public static object Invoke(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Invoke(target, args);
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
