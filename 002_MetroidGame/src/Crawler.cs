@@ -103,7 +103,7 @@ namespace MetroidGame
 			{
 				c_DamageSequence.Start();
 			}
-			return true;
+			return Health <= 0;
 		}
 
 		/// <summary>

@@ -115,9 +115,9 @@ namespace MetroidGame
                     new PositionSubscription(m_Sprite));
 
                 Entity.Box.Size = new Vector2(44.0f, 44.0f);
-                // Exit response lets the ball pass through collisions instead of stopping on them;
-                // contact is still reported for crawling and overlap damage.
-                Entity.DefaultResponse = Collision2dResponse.PassThrough;
+                // Solid things hold the ball, so their contact sides steer its crawl; enemies
+                // that let projectiles through take overlap damage.
+                Entity.DefaultResponse = Collision2dResponse.BlockSelf;
             }
 
             if ( m_Light == null ) 

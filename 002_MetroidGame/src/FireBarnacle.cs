@@ -132,7 +132,7 @@ namespace MetroidGame
                 c_DamageSequence.Start();
             }
 
-            return true;
+            return Health <= 0;
         }
 
         /// <summary>
