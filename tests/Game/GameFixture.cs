@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using TalneTix.GameFramework;
@@ -15,6 +16,8 @@ namespace MetroidGame.Tests.Game
     {
         public readonly GameMain Game;
         public readonly string Home;
+        /// <summary>The screens that were up after the first frames.</summary>
+        public readonly GameObject[] FirstScreens;
 
         public GameFixture()
         {
@@ -24,7 +27,8 @@ namespace MetroidGame.Tests.Game
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Home);
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Game = new GameMain();
-            RunFrames(1);
+            RunFrames(3);
+            FirstScreens = new List<GameObject>(Game.ScreenManager.Screens.Children).ToArray();
         }
 
         public void RunFrames(int count)

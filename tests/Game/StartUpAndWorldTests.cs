@@ -18,9 +18,8 @@ namespace MetroidGame.Tests.Game
         [Fact]
         public void GameStartsOnTheMainMenu()
         {
-            m_Fixture.RunFrames(3);
-
-            Assert.NotNull(m_Fixture.Screen<MainMenuScreen>());
+            Assert.Single(m_Fixture.FirstScreens);
+            Assert.IsType<MainMenuScreen>(m_Fixture.FirstScreens[0]);
             Assert.NotNull(m_Fixture.Game.RootGameObject.Find<SoundBankComponent>());
             Assert.NotNull(m_Fixture.Game.RootGameObject.Find<SpriteBankComponent>());
         }
