@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using TalneTix.GameFramework;
 using Xunit;
 
@@ -50,6 +52,52 @@ namespace MetroidGame.Tests.Game
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                 .Invoke(target, args);
+        }
+
+        /// <summary>
+        /// Calls the object's input handler for a frame in which the keys were just pressed.
+        /// </summary>
+        public void Press(object target, params Keys[] keys)
+        {
+            var context = new InputContext
+            {
+                CurrentKeyboardState = new KeyboardState(keys),
+                LastKeyboardState = new KeyboardState(),
+                CurrentGamePadStates = new GamePadState[4],
+                LastGamePadStates = new GamePadState[4],
+                CurrentGameTime = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60)),
+            };
+            Invoke(target, "HandleInput", context);
+        }
+
+        public static T[] All<T>(GameObject root) where T : GameObject
+        {
+            var found = new List<T>();
+            var pending = new Stack<GameObject>();
+            pending.Push(root);
+            while (pending.Count > 0)
+            {
+                GameObject current = pending.Pop();
+                if (current is T)
+                    found.Add((T)current);
+                foreach (GameObject child in current.Children)
+                    pending.Push(child);
+            }
+            return found.ToArray();
+        }
+
+        /// <summary>New Game from the main menu, on a fixed seed, run into gameplay.</summary>
+        public GameStateComponent StartNewGame()
+        {
+            if (Screen<MainMenuScreen>() == null)
+                Game.ScreenManager.TransitionTo(new MainMenuScreen(Game.ScreenManager));
+            RunFrames(2);
+            DebugSettings.MapSeed = 3;
+            Invoke(Screen<MainMenuScreen>(), "StartGame_Click");
+            DebugSettings.MapSeed = null;
+            RunFrames(40);
+            Assert.NotNull(Screen<GameplayScreen>());
+            return Game.RootGameObject.Find<GameStateComponent>();
         }
 
         public void Dispose()

@@ -18,39 +18,10 @@ namespace MetroidGame.Tests.Game
             m_Fixture = fixture;
         }
 
-        private GameStateComponent StartNewGame()
-        {
-            if (m_Fixture.Screen<MainMenuScreen>() == null)
-                m_Fixture.Game.ScreenManager.TransitionTo(new MainMenuScreen(m_Fixture.Game.ScreenManager));
-            m_Fixture.RunFrames(2);
-            DebugSettings.MapSeed = 3;
-            GameFixture.Invoke(m_Fixture.Screen<MainMenuScreen>(), "StartGame_Click");
-            DebugSettings.MapSeed = null;
-            m_Fixture.RunFrames(40);
-            Assert.NotNull(m_Fixture.Screen<GameplayScreen>());
-            return m_Fixture.Game.RootGameObject.Find<GameStateComponent>();
-        }
-
-        private static T[] All<T>(GameObject root) where T : GameObject
-        {
-            var found = new System.Collections.Generic.List<T>();
-            var pending = new System.Collections.Generic.Stack<GameObject>();
-            pending.Push(root);
-            while (pending.Count > 0)
-            {
-                GameObject current = pending.Pop();
-                if (current is T)
-                    found.Add((T)current);
-                foreach (GameObject child in current.Children)
-                    pending.Push(child);
-            }
-            return found.ToArray();
-        }
-
         [Fact]
         public void ThePlayerStandsOnFloorsAndIsStoppedByWalls()
         {
-            GameStateComponent state = StartNewGame();
+            GameStateComponent state = m_Fixture.StartNewGame();
             Player player = state.Player;
             Room start = state.World.GetRoomFromPixel(player.Position);
 
@@ -69,18 +40,18 @@ namespace MetroidGame.Tests.Game
         [Fact]
         public void EnemiesHurtOnContactAndBulletsOpenDoors()
         {
-            GameStateComponent state = StartNewGame();
+            GameStateComponent state = m_Fixture.StartNewGame();
             Player player = state.Player;
 
             // Contact damage from the first enemy the world holds.
-            Enemy enemy = All<Enemy>(state.World).First(e => !(e is FireBarnacle));
+            Enemy enemy = GameFixture.All<Enemy>(state.World).First(e => !(e is FireBarnacle));
             int health = state.Health;
             player.Entity.Position = enemy.ContactDamageEntity.Position;
             m_Fixture.RunFrames(3);
             Assert.True(state.Health < health, "no contact damage from " + enemy.Name);
 
             // A bullet fired at a closed door opens it.
-            Door1 door = All<Door1>(state.World).First(d => !d.IsOpen);
+            Door1 door = GameFixture.All<Door1>(state.World).First(d => !d.IsOpen);
             var bullet = ObjectPool.Take<PistolBullet>();
             door.Parent.Add(bullet);
             bullet.Entity.Position = door.MainEntity.Position + new Vector2(door.Side == DoorSide.Left ? -150 : 150, 40);
