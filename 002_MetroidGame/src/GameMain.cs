@@ -116,7 +116,7 @@ namespace MetroidGame
             if (DebugSettings.LoadTestScreen)
                 ScreenManager.TransitionTo(new TestScreen(ScreenManager, 0));
             else if (DebugSettings.LoadGameplayScreen)
-                ScreenManager.TransitionTo(new GameplayScreen(ScreenManager));
+                new MainMenuScreen(ScreenManager).StartGame_Click();
             else
                 ScreenManager.TransitionTo(new MainMenuScreen(ScreenManager));
 

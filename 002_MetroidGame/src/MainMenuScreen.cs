@@ -189,7 +189,7 @@ namespace MetroidGame
 			}
 		}
 
-		private void StartGame_Click()
+		internal void StartGame_Click()
 		{
 			this.SoundBank.Play("MainMenuSelect");
 

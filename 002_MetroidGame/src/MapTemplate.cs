@@ -49,8 +49,7 @@ namespace MetroidGame
         }
 
         /// <summary>
-        /// Builds a text line for each row from door and cap flags; each line string is built but
-        /// never output.
+        /// Writes a text line for each row from door and cap flags to the console.
         /// </summary>
         public void DebugMapPrint()
         {
@@ -120,7 +119,7 @@ namespace MetroidGame
 
                     if (room.Definition.ScrollType == ScrollingType.Horizontal) str += "═";
                 }
-                
+                Console.WriteLine(str);
             }
         }
 

@@ -18,6 +18,7 @@ namespace MetroidGame
             screenManager.Screens.Add(this);
 
             m_Screen = new GameScreenComponent();
+            m_Screen.OnTransitionChanged = screenManager.FadeLayer.OnTransitionChanged;
             AddComponent(m_Screen);
             AddComponent(new InputHandlerComponent(HandleInput));
 
