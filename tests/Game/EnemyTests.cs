@@ -1,0 +1,63 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using TalneTix.GameFramework;
+using Xunit;
+
+namespace MetroidGame.Tests.Game
+{
+    [Collection("Game")]
+    public class EnemyTests
+    {
+        private readonly GameFixture m_Fixture;
+
+        public EnemyTests(GameFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        [Fact]
+        public void EnemiesCrawlSwimFireAndBurstIntoChunksAndLavaBurns()
+        {
+            // The debug test world (F7): gauntlet rooms holding every enemy and a lava pit.
+            if (m_Fixture.Screen<MainMenuScreen>() == null)
+                m_Fixture.Game.ScreenManager.TransitionTo(new MainMenuScreen(m_Fixture.Game.ScreenManager));
+            m_Fixture.RunFrames(2);
+            GameFixture.Invoke(m_Fixture.Screen<MainMenuScreen>(), "SetUpNewGame", true);
+            m_Fixture.Game.ScreenManager.TransitionTo(new GameplayScreen(m_Fixture.Game.ScreenManager));
+            m_Fixture.RunFrames(30);
+            GameStateComponent state = m_Fixture.Game.RootGameObject.Find<GameStateComponent>();
+            Room room = state.World.GetRoomFromPixel(state.Player.Position);
+            Crawler crawler = GameFixture.All<Crawler>(room).First();
+            SpikeFish fish = GameFixture.All<SpikeFish>(room).First();
+            FireBarnacle barnacle = GameFixture.All<FireBarnacle>(room).First();
+
+            DebugSettings.PlayerInvincible = true;
+            Vector2 crawlerStart = crawler.Position;
+            float fishDirection = fish.ShotTargetEntity.Velocity.X;
+            bool fishTurned = false, fired = false;
+            state.Player.Entity.Position = barnacle.Position + new Vector2(-256, -64);
+            for (int i = 0; i < 100; i++)
+            {
+                m_Fixture.RunFrames(1);
+                fired |= GameFixture.All<MiniFireball>(room).Length > 0;
+                fishTurned |= fish.ShotTargetEntity.Velocity.X * fishDirection < 0;
+            }
+            DebugSettings.PlayerInvincible = false;
+
+            Assert.NotEqual(crawlerStart, crawler.Position);
+            Assert.True(fired, "the barnacle did not fire");
+            Assert.True(fishTurned, "the spike fish did not turn at a wall");
+
+            Assert.False(crawler.DoDamage(10));
+            Assert.True(crawler.DoDamage(100));
+            m_Fixture.RunFrames(3);
+            Assert.NotEmpty(GameFixture.All<EnemyChunk>(room));
+
+            LavaTile01 lava = room.Tiles.Cast<Tile>().OfType<LavaTile01>().First();
+            int health = state.Health;
+            state.Player.Entity.Position = room.GetTilePosition(lava.GridPosition.X, lava.GridPosition.Y) + Tile.SIZE / 2;
+            m_Fixture.RunFrames(30);
+            Assert.True(state.Health < health, "no lava damage");
+        }
+    }
+}
