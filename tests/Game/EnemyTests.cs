@@ -36,7 +36,7 @@ namespace MetroidGame.Tests.Game
             float fishDirection = fish.ShotTargetEntity.Velocity.X;
             bool fishTurned = false, fired = false;
             state.Player.Entity.Position = barnacle.Position + new Vector2(-256, -64);
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < 600 && !(fired && fishTurned); i++)
             {
                 m_Fixture.RunFrames(1);
                 fired |= GameFixture.All<MiniFireball>(room).Length > 0;

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace MetroidGame.Tests.Game
 {
+    [Collection("Game")]
     public class RoomDefinitionTests
     {
         [Fact]
