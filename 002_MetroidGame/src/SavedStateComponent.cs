@@ -20,7 +20,7 @@ namespace MetroidGame
         /// The save file lives under the user's Personal folder; the directory is created on save
         /// if missing.
         /// </summary>
-        string SAVE_FILE = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SavedGames", "MetroidGame", "SaveData.txt");
+        string SAVE_FILE = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), "SavedGames", "MetroidGame", "SaveData.txt");
         public float MusicVolume
         {
             // MediaPlayer.Volume is stored scaled by 0.35, so a setting of 1.0 plays at 0.35 and

@@ -26,7 +26,6 @@ namespace MetroidGame.Tests.Game
             Home = Path.Combine(Path.GetTempPath(), "MetroidGameTests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Home);
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Game = new GameMain();
             RunFrames(3);
@@ -103,6 +102,7 @@ namespace MetroidGame.Tests.Game
         public void Dispose()
         {
             Game.Dispose();
+            Directory.Delete(Home, true);
         }
     }
 
