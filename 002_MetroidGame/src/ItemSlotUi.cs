@@ -13,8 +13,9 @@ namespace MetroidGame
         private static readonly Vector2 ICON_OFFSET = (SIZE - ItemIconUi.SMALL_SIZE) / 2;
 
         private SpriteComponent m_Background;
-        private SpriteComponent m_BackgroundHighlight;
-        private SpriteComponent m_BorderHighlight;
+        // The highlights are child objects: a hidden component would also hide the icon below it.
+        private Sprite m_BackgroundHighlight;
+        private Sprite m_BorderHighlight;
 
         /// <summary>
         /// The top-left corner of the slot, in screen pixels.
@@ -25,8 +26,8 @@ namespace MetroidGame
             set
             {
                 m_Background.Position = value;
-                m_BackgroundHighlight.Position = value;
-                m_BorderHighlight.Position = value;
+                m_BackgroundHighlight.C.Position = value;
+                m_BorderHighlight.C.Position = value;
 
                 if (m_Icon != null)
                     m_Icon.Position = value + ICON_OFFSET;
@@ -55,39 +56,40 @@ namespace MetroidGame
 
         public bool IsBorderSelected
         {
-            get { return m_BorderHighlight.Visible; }
-            set { m_BorderHighlight.Visible = value; }
+            get { return m_BorderHighlight.C.Visible; }
+            set { m_BorderHighlight.C.Visible = value; }
         }
 
         public bool IsBackgroundSelected
         {
-            get { return m_BackgroundHighlight.Visible; }
-            set { m_BackgroundHighlight.Visible = value; }
+            get { return m_BackgroundHighlight.C.Visible; }
+            set { m_BackgroundHighlight.C.Visible = value; }
         }
 
         public ItemSlotUi(GameObject parent)
             : base("ItemSlotUi", parent)
         {
             SpriteSheet uiSheet = Content.Load<SpriteSheet>("Content/SpriteSheets/UiElements");
-            m_Background = AddSlotSprite(uiSheet, "InventorySlot");
-            m_BackgroundHighlight = AddSlotSprite(uiSheet, "InventorySlotBackgroundSelected");
-            m_BorderHighlight = AddSlotSprite(uiSheet, "InventorySlotBorderSelected");
+            m_Background = new SpriteComponent();
+            SetUpSlotSprite(m_Background, uiSheet, "InventorySlot");
+            Add(m_Background);
+            m_BackgroundHighlight = new Sprite(this);
+            SetUpSlotSprite(m_BackgroundHighlight.C, uiSheet, "InventorySlotBackgroundSelected");
+            m_BorderHighlight = new Sprite(this);
+            SetUpSlotSprite(m_BorderHighlight.C, uiSheet, "InventorySlotBorderSelected");
 
             IsBackgroundSelected = false;
             IsBorderSelected = false;
         }
 
-        private SpriteComponent AddSlotSprite(SpriteSheet uiSheet, string frameName)
+        private static void SetUpSlotSprite(SpriteComponent sprite, SpriteSheet uiSheet, string frameName)
         {
-            SpriteComponent sprite = new SpriteComponent();
             sprite.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             sprite.GroupId = 0;
             sprite.Texture = uiSheet.Texture;
             sprite.SourceRectangle = uiSheet.SourceRectangle(frameName);
             sprite.Size = SIZE;
             sprite.UseCameraPositioning = false;
-            Add(sprite);
-            return sprite;
         }
     }
 }
