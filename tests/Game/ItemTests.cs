@@ -30,6 +30,11 @@ namespace MetroidGame.Tests.Game
 
             m_Fixture.Press(state.InventoryHud, Keys.D1);
             Assert.Same(bullets, Inventory.WieldedItem);
+            // The quickslot's icon is among the components drawn this frame.
+            m_Fixture.RunFrames(1);
+            ItemSlotUi slot = GameFixture.All<ItemSlotUi>(state.InventoryHud).First(s => s.Icon.SheetTextureName == bullets.SheetTextureName);
+            var drawn = m_Fixture.Game.Locator.GetComponents(typeof(Renderable2dComponent));
+            Assert.Contains(slot.Icon.Components.OfType<SpriteComponent>().First(), drawn);
             // More of a held weapon adds to its ammo rather than taking another slot.
             Inventory.Add(Item.Take<ChainBullets>(5));
             Assert.Equal(30, chain.Quantity);
