@@ -15,6 +15,7 @@ namespace XnbBuilder
     ///     uniform NAME            the parameter takes this shader's next constant registers
     ///     sampler GLSLNAME SLOT PARAM
     ///     attribute GLSLNAME USAGE INDEX   USAGE is a VertexElementUsage name
+    ///     define NAME             #define NAME before the shader's text, for variants of one file
     ///   technique NAME
     ///     pass NAME VS PS         shader indexes in declaration order, - for none
     /// Each shader gets a generated header: its constant registers (uniform vec4
@@ -42,6 +43,7 @@ namespace XnbBuilder
             public List<Param> Uniforms = new List<Param>();
             public List<Tuple<string, int, Param>> Samplers = new List<Tuple<string, int, Param>>();
             public List<Tuple<string, int, int>> Attributes = new List<Tuple<string, int, int>>();
+            public List<string> Defines = new List<string>();
             public string Glsl;
         }
 
@@ -80,6 +82,9 @@ namespace XnbBuilder
                     case "attribute":
                         shader.Attributes.Add(Tuple.Create(w[1], Array.IndexOf(USAGES, w[2]), int.Parse(w[3])));
                         break;
+                    case "define":
+                        shader.Defines.Add(w[1]);
+                        break;
                     case "technique":
                         effect.Techniques.Add(Tuple.Create(w[1], new List<Tuple<string, int, int>>()));
                         break;
@@ -109,6 +114,8 @@ namespace XnbBuilder
         public static string Header(ShaderSource shader)
         {
             var text = new StringBuilder();
+            foreach (string define in shader.Defines)
+                text.AppendFormat("#define {0}\n", define);
             string registers = shader.IsVertex ? "vs_uniforms_vec4" : "ps_uniforms_vec4";
             int total = shader.Uniforms.Sum(u => u.Registers);
             if (total > 0)

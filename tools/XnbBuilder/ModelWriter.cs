@@ -6,7 +6,7 @@ namespace XnbBuilder
     /// <summary>
     /// Writes a plain-shape Model: one bone, one mesh, one part, no effect. A .model description
     /// holds one line naming the shape; "cube" is a unit cube centred on the origin whose
-    /// vertices carry Position0, Normal0 and TextureCoordinate0.
+    /// vertices carry Position0, Normal0, TextureCoordinate0 and Tangent0.
     /// </summary>
     public static class ModelWriter
     {
@@ -42,14 +42,17 @@ namespace XnbBuilder
                         float u = (corner == 1 || corner == 2) ? 1 : 0, v = corner >= 2 ? 1 : 0;
                         var position = new float[3];
                         var normal = new float[3];
+                        var tangent = new float[3];
                         position[axis[0]] = 0.5f * sign;
                         position[axis[1]] = (u - 0.5f) * sign;
                         position[axis[2]] = v - 0.5f;
                         normal[axis[0]] = sign;
+                        tangent[axis[1]] = sign;
                         foreach (float f in position) vertexWriter.Write(f);
                         foreach (float f in normal) vertexWriter.Write(f);
                         vertexWriter.Write(u);
                         vertexWriter.Write(v);
+                        foreach (float f in tangent) vertexWriter.Write(f);
                     }
                     foreach (int i in new[] { 0, 1, 2, 0, 2, 3 })
                         indexWriter.Write((short)(vertexCount + i));
@@ -88,11 +91,12 @@ namespace XnbBuilder
 
                 // Shared resource 1: the vertex buffer (declaration, count, data).
                 Xnb.Write7BitEncodedInt(writer, 3);
-                writer.Write(32);
-                writer.Write(3);
+                writer.Write(44);
+                writer.Write(4);
                 writer.Write(0); writer.Write(2); writer.Write(0); writer.Write(0);   // Vector3 Position0
                 writer.Write(12); writer.Write(2); writer.Write(3); writer.Write(0);  // Vector3 Normal0
                 writer.Write(24); writer.Write(1); writer.Write(2); writer.Write(0);  // Vector2 TextureCoordinate0
+                writer.Write(32); writer.Write(2); writer.Write(5); writer.Write(0);  // Vector3 Tangent0
                 writer.Write((uint)vertexCount);
                 writer.Write(vertices.ToArray());
 

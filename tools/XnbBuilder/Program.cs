@@ -6,7 +6,7 @@ namespace XnbBuilder
     /// <summary>
     /// XnbBuilder SOURCE_ROOT OUTPUT_ROOT FILE...: builds each .sheet, .effect and .model file
     /// into OUTPUT_ROOT at its path relative to SOURCE_ROOT, with the extension .xnb. A file is
-    /// rebuilt only when it, or a GLSL file beside an effect, is newer than its output.
+    /// rebuilt only when it, or a GLSL file an effect uses, is newer than its output.
     /// </summary>
     public static class Program
     {
@@ -41,8 +41,11 @@ namespace XnbBuilder
             DateTime last = File.GetLastWriteTimeUtc(source);
             if (Path.GetExtension(source) == ".effect")
             {
-                foreach (string glsl in Directory.GetFiles(Path.GetDirectoryName(source), "*.glsl"))
-                    last = File.GetLastWriteTimeUtc(glsl) > last ? File.GetLastWriteTimeUtc(glsl) : last;
+                foreach (var shader in EffectWriter.Parse(source).Shaders)
+                {
+                    DateTime glsl = File.GetLastWriteTimeUtc(Path.Combine(Path.GetDirectoryName(source), shader.File));
+                    last = glsl > last ? glsl : last;
+                }
             }
             return last;
         }
