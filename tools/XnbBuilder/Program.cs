@@ -4,7 +4,8 @@ using System.IO;
 namespace XnbBuilder
 {
     /// <summary>
-    /// XnbBuilder SOURCE_ROOT OUTPUT_ROOT FILE...: builds each .sheet, .effect and .model file
+    /// XnbBuilder SOURCE_ROOT OUTPUT_ROOT FILE...: builds each .sheet, .effect, .model and
+    /// .texturecube file
     /// into OUTPUT_ROOT at its path relative to SOURCE_ROOT, with the extension .xnb. A file is
     /// rebuilt only when it, or a GLSL file an effect uses, is newer than its output.
     /// </summary>
@@ -27,6 +28,7 @@ namespace XnbBuilder
                     case ".sheet": SheetWriter.Build(source, output); break;
                     case ".effect": EffectWriter.Build(source, output); break;
                     case ".model": ModelWriter.Build(source, output); break;
+                    case ".texturecube": CubeTextureWriter.Build(source, output); break;
                     default:
                         Console.Error.WriteLine(source + ": error: no writer for this kind of file");
                         return 1;
