@@ -9,8 +9,8 @@ namespace FrameworkExample
     /// <summary>
     /// A small scene built the way a game builds one on the framework: a camera circling a floor,
     /// a crate and a ring of instanced pillars lit by ambient, directional (with cascaded shadows)
-    /// and point lights, under the sky cube, with sparks from a particle bank, and a prompt popup
-    /// that Enter (or A) closes.
+    /// and point lights, under the sky cube, with sparks from a particle bank, through the HDR
+    /// post-process, and a prompt popup that Enter (or A) closes.
     /// </summary>
     public class ExampleGame : GameBase
     {
@@ -64,6 +64,7 @@ namespace FrameworkExample
 
             new SkyCubeComponent(RootGameObject) { CubeTexture = RootGameObject.Content.Load<TextureCube>("ExampleContent/Sky") };
             m_Particles = new ParticleBankComponent(RootGameObject, "ExampleContent/Particles.xml");
+            RenderManager.HdrPostProcess.LoadSettingsFromFile("ExampleContent/Hdr.xml");
 
             m_Status = new Text(RootGameObject);
             m_Status.C.Color = Color.White;
@@ -119,18 +120,24 @@ namespace FrameworkExample
     }
 
     /// <summary>
-    /// Shadow maps, then the sky, the models and the particles, then the 2D layer.
+    /// Shadow maps, then the sky, the models and the particles into an HDR target, tone mapped
+    /// with bloom onto the screen by the HDR post-process, then the 2D layer.
     /// </summary>
     public class SceneStage : RenderingStage
     {
+        private RenderTarget2D m_Scene;
+
         public SceneStage(RenderManager renderManager) : base(renderManager)
         {
+            m_Scene = new RenderTarget2D(m_Graphics, m_Graphics.PresentationParameters.BackBufferWidth,
+                m_Graphics.PresentationParameters.BackBufferHeight, false, SurfaceFormat.HdrBlendable, DepthFormat.Depth24);
+            renderManager.HdrPostProcess.Initialize(m_Scene);
         }
 
         public override void Draw(GameTime gameTime)
         {
             m_RenderManager.ShadowManager.DrawShadowMaps();
-            m_Graphics.SetRenderTarget(null);
+            m_Graphics.SetRenderTarget(m_Scene);
             m_Graphics.Clear(Color.Black);
             m_Graphics.BlendState = BlendState.Opaque;
             m_Graphics.DepthStencilState = DepthStencilState.None;
@@ -139,6 +146,8 @@ namespace FrameworkExample
             m_Graphics.DepthStencilState = DepthStencilState.Default;
             m_RenderManager.DrawAllModels();
             m_RenderManager.DrawParticleSystems(gameTime, null);
+            m_RenderManager.HdrPostProcess.Process(m_Scene, null, gameTime.Dt());
+            m_Graphics.SetRenderTarget(null);
             m_Graphics.BlendState = BlendState.AlphaBlend;
             m_RenderManager.Draw2dComponents(gameTime);
         }
