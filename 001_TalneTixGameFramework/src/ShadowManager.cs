@@ -219,6 +219,10 @@ namespace TalneTix.GameFramework
                 //Build the light view
                 m_LightViews[i] = Matrix.CreateLookAt(lightDirection, Vector3.Zero, lightDir);
 
+                // The scene's corners bound the cascade's depth range in light space.
+                boundingBoxCorners.Clear();
+                foreach (Vector3 corner in sceneExtents.GetCorners())
+                    boundingBoxCorners.Add(corner);
                 for (int j = 0; j < boundingBoxCorners.Count; j++)
                 {
                     boundingBoxCorners[j] = Vector3.Transform(boundingBoxCorners[j], m_LightViews[i]);

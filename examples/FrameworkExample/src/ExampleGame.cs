@@ -20,6 +20,12 @@ namespace FrameworkExample
         private PromptPopup m_Prompt;
         private float m_Time;
 
+        public ExampleGame()
+        {
+            // Shadows and the HiDef materials need the HiDef profile.
+            GraphicsDeviceManager.GraphicsProfile = GraphicsProfile.HiDef;
+        }
+
         protected override void LoadContent()
         {
             InitializeRootObject();
