@@ -21,6 +21,7 @@ namespace MetroidGame
 
         private RenderableComponent m_Renderable;
         private Text m_Title;
+        private Wrapper<RenderableComponent>[] m_RowGroups = new Wrapper<RenderableComponent>[Recipe.MAX_RECIPES_PER_ITEM];
         private ItemSlotUi[] m_Rows = new ItemSlotUi[Recipe.MAX_RECIPES_PER_ITEM];
         private Text[] m_RowNames = new Text[Recipe.MAX_RECIPES_PER_ITEM];
         private List<Recipe> m_Recipes = new List<Recipe>(Recipe.MAX_RECIPES_PER_ITEM);
@@ -73,12 +74,14 @@ namespace MetroidGame
             m_Renderable.Visible = false;
             Add(m_Renderable);
 
-            m_Title = CreateText("Recipes", 20f);
+            m_Title = CreateText(this, "Recipes", 20f);
+            // Each row shows only while a recipe fills it.
             for (int i = 0; i < m_Rows.Length; i++)
             {
-                m_Rows[i] = new ItemSlotUi(this);
+                m_RowGroups[i] = new Wrapper<RenderableComponent>(this);
+                m_Rows[i] = new ItemSlotUi(m_RowGroups[i]);
                 m_Rows[i].Icon = ObjectPool.Take<ItemIconUi>();
-                m_RowNames[i] = CreateText("", 16f);
+                m_RowNames[i] = CreateText(m_RowGroups[i], "", 16f);
             }
 
             Add(new InputHandlerComponent(HandleInput));
@@ -103,9 +106,9 @@ namespace MetroidGame
             return m_Recipes.Count > 0;
         }
 
-        private Text CreateText(string text, float size)
+        private Text CreateText(GameObject parent, string text, float size)
         {
-            Text label = new Text(this);
+            Text label = new Text(parent);
             label.C.Color = Color.White;
             label.C.CoordinateSystem = CoordinateSystem2d.ScreenAlignedWorldPixel;
             label.C.Font = Content.Load<SpriteFont>("Content/Fonts/HudFontSmall");
@@ -125,7 +128,7 @@ namespace MetroidGame
                 m_Rows[i].Icon.SetFrom(isUsed ? m_Recipes[i].Result : null);
                 m_Rows[i].IsBorderSelected = isUsed && m_HasFocus && i == m_Selection;
                 m_Rows[i].IsBackgroundSelected = isUsed && CanCook(m_Recipes[i]);
-                m_RowNames[i].C.Visible = isUsed;
+                m_RowGroups[i].C.Visible = isUsed;
                 m_RowNames[i].C.TextBuilder.Length = 0;
                 if (isUsed)
                 {
