@@ -51,7 +51,7 @@ namespace FrameworkExample
             lights.AddComponent(new DirectionalLightComponent
             {
                 Color = new Vector4(1f, 0.95f, 0.85f, 1f),
-                Direction = Vector3.Normalize(new Vector3(-0.5f, -1f, -0.3f)),
+                Direction = Vector3.Normalize(new Vector3(0.5f, 1f, 0.3f)),
                 ShadowsEnabled = true,
             });
             lights.AddComponent(new PointLightComponent { Color = new Vector4(1f, 0.5f, 0.1f, 1.5f), Position = new Vector3(0, 1, 0), Radius = 4f });

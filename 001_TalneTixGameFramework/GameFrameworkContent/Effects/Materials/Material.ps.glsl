@@ -69,7 +69,8 @@ void main()
     mat4 viewInverse = gViewIXf;
     vec3 eye = vec3(viewInverse[0].w, viewInverse[1].w, viewInverse[2].w);
     vec3 toEye = normalize(eye - vWorldPosition.xyz);
-    vec3 toLight = normalize(-gDirectional0Dir);
+    // The light direction points towards the light, as ShadowManager places the light there.
+    vec3 toLight = normalize(gDirectional0Dir);
     float specular = pow(max(dot(reflect(-toLight, normal), toEye), 0.0), max(gSpecularPower, 1.0)) * gSpecularAmount;
     vec3 directional = gDirectional0Color.rgb * gDirectional0Color.a * (max(dot(normal, toLight), 0.0) + specular);
 #ifdef SHADOWS
