@@ -8,7 +8,7 @@ namespace FrameworkExample
 {
     /// <summary>
     /// A small scene built the way a game builds one on the framework: a camera circling a floor,
-    /// a crate and a ring of instanced pillars lit by ambient, directional (with cascaded shadows)
+    /// a crate, a swaying skinned bar, a line segment and a ring of instanced pillars lit by ambient, directional (with cascaded shadows)
     /// and point lights, under the sky cube, with sparks from a particle bank, through the HDR
     /// post-process, and a prompt popup that Enter (or A) closes.
     /// </summary>
@@ -67,6 +67,19 @@ namespace FrameworkExample
                     Matrix.CreateTranslation(4f * (float)Math.Cos(angle), 1f, 4f * (float)Math.Sin(angle))));
                 pillar.AddComponent(new InstancedModelComponent { Model = cube, Material = materials["Pillar"], InstanceTint = Vector4.One });
             }
+
+            // A skinned bar swaying through its "Wave" clip, and a line segment beside it.
+            var bar = new GameObject("Bar", RootGameObject);
+            bar.AddComponent(new PreTransformComponent(Matrix.CreateTranslation(2f, 0f, -1f)));
+            var skinned = new SkinnedModelComponent
+            {
+                Model = RootGameObject.Content.Load<Model>("GameFrameworkContent/Models/SkinnedBar"),
+                Material = materials["Crate"],
+            };
+            bar.AddComponent(skinned);
+            skinned.LoadAnimation("Wave");
+            skinned.Play();
+            new LineSegment(RootGameObject) { PointA = new Vector3(-2f, 0.05f, 2f), PointB = new Vector3(-1f, 2f, 1f), Color = new Vector4(1f, 1f, 0.2f, 1f) };
 
             new SkyCubeComponent(RootGameObject) { CubeTexture = RootGameObject.Content.Load<TextureCube>("ExampleContent/Sky") };
             m_Particles = new ParticleBankComponent(RootGameObject, "ExampleContent/Particles.xml");
