@@ -18,6 +18,11 @@ namespace FrameworkExample
         private ParticleBankComponent m_Particles;
         private Text m_Status;
         private PromptPopup m_Prompt;
+        private ExampleOverlay m_Overlay;
+
+        /// <summary>The post effect the overlay's menu chose, 0 while it is not up.</summary>
+        public int PostEffect { get { return m_Overlay == null ? 0 : m_Overlay.PostEffect; } }
+        public float BlurRadius { get { return m_Overlay == null ? 1 : m_Overlay.BlurRadius; } }
         private float m_Time;
 
         public ExampleGame()
@@ -31,6 +36,7 @@ namespace FrameworkExample
             InitializeRootObject();
             InitializeManagers();
             RenderManager.Stages.Add(new SceneStage(RenderManager));
+            PrimaryPlayer = PlayerIndex.One;
 
             // The scene is a screen, so the screen manager's fade layer fades in over it.
             var screen = new GameObject("ExampleScreen");
@@ -111,6 +117,7 @@ namespace FrameworkExample
             m_Status.C.TextBuilder.Length = 0;
             m_Status.C.TextBuilder.Append(status);
             ScreenManager.TransitionPopupOff(m_Prompt);
+            m_Overlay = new ExampleOverlay(RootGameObject, m_Status);
         }
 
         protected override void Update(GameTime gameTime)
@@ -140,17 +147,22 @@ namespace FrameworkExample
 
     /// <summary>
     /// Shadow maps, then the sky, the models and the particles into an HDR target, tone mapped
-    /// with bloom onto the screen by the HDR post-process, then the 2D layer.
+    /// with bloom by the HDR post-process, put on the screen through the chosen post effect, then
+    /// the avatars and the 2D layer.
     /// </summary>
     public class SceneStage : RenderingStage
     {
         private RenderTarget2D m_Scene;
+        private RenderTarget2D m_Tone;
+        private RenderTarget2D m_Blur;
 
         public SceneStage(RenderManager renderManager) : base(renderManager)
         {
             m_Scene = new RenderTarget2D(m_Graphics, m_Graphics.PresentationParameters.BackBufferWidth,
                 m_Graphics.PresentationParameters.BackBufferHeight, false, SurfaceFormat.HdrBlendable, DepthFormat.Depth24);
             renderManager.HdrPostProcess.Initialize(m_Scene);
+            m_Tone = new RenderTarget2D(m_Graphics, m_Scene.Width, m_Scene.Height);
+            m_Blur = new RenderTarget2D(m_Graphics, m_Scene.Width, m_Scene.Height);
         }
 
         public override void Draw(GameTime gameTime)
@@ -165,8 +177,30 @@ namespace FrameworkExample
             m_Graphics.DepthStencilState = DepthStencilState.Default;
             m_RenderManager.DrawAllModels();
             m_RenderManager.DrawParticleSystems(gameTime, null);
-            m_RenderManager.HdrPostProcess.Process(m_Scene, null, gameTime.Dt());
+            m_RenderManager.HdrPostProcess.Process(m_Scene, m_Tone, gameTime.Dt());
             m_Graphics.SetRenderTarget(null);
+            // Each effect writes into a target of its own, then the result is copied to the screen.
+            RenderTarget2D result = m_Blur;
+            switch (((ExampleGame)m_RenderManager.RootObject.Game).PostEffect)
+            {
+                case 1:
+                    m_RenderManager.WigglePostProcess.Apply(m_Tone, m_Blur);
+                    break;
+                case 2:
+                    m_RenderManager.BlurPostProcess.SetBlurRadius(((ExampleGame)m_RenderManager.RootObject.Game).BlurRadius);
+                    m_RenderManager.BlurPostProcess.ApplyHorizontalPass(m_Tone, m_Blur);
+                    m_RenderManager.BlurPostProcess.ApplyVerticalPass(m_Blur, m_Tone);
+                    result = m_Tone;
+                    break;
+                case 3:
+                    m_RenderManager.DropShadowPostProcess.Apply(m_Tone, m_Blur);
+                    break;
+                default:
+                    result = m_Tone;
+                    break;
+            }
+            m_RenderManager.CopyRenderTarget(result, null, false);
+            m_RenderManager.DrawAvatars();
             m_Graphics.BlendState = BlendState.AlphaBlend;
             m_RenderManager.Draw2dComponents(gameTime);
         }
