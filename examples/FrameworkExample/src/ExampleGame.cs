@@ -8,7 +8,7 @@ namespace FrameworkExample
 {
     /// <summary>
     /// A small scene built the way a game builds one on the framework: a camera circling a floor,
-    /// a crate, a swaying skinned bar, a line segment and a ring of instanced pillars lit by ambient, directional (with cascaded shadows)
+    /// a crate, a swaying skinned bar, a line segment, a NURBS arch and a ring of instanced pillars lit by ambient, directional (with cascaded shadows)
     /// and point lights, under the sky cube, with sparks from a particle bank, through the HDR
     /// post-process, and a prompt popup that Enter (or A) closes.
     /// </summary>
@@ -86,6 +86,14 @@ namespace FrameworkExample
             skinned.LoadAnimation("Wave");
             skinned.Play();
             new LineSegment(RootGameObject) { PointA = new Vector3(-2f, 0.05f, 2f), PointB = new Vector3(-1f, 2f, 1f), Color = new Vector4(1f, 1f, 0.2f, 1f) };
+            // An arch over the crate, a NURBS curve plotted in line segments.
+            var arch = new NurbsCurve(3);
+            arch.ControlPoints.Add(new Vector4(-2f, 0f, -2f, 1f));
+            arch.ControlPoints.Add(new Vector4(-1f, 3f, -2f, 1f));
+            arch.ControlPoints.Add(new Vector4(1f, 3f, -2f, 2f));
+            arch.ControlPoints.Add(new Vector4(2f, 0f, -2f, 1f));
+            arch.CreateEndpointUniformKnots();
+            arch.Plot(RootGameObject, new Vector4(0.3f, 1f, 0.4f, 1f), 0.05f);
 
             new SkyCubeComponent(RootGameObject) { CubeTexture = RootGameObject.Content.Load<TextureCube>("ExampleContent/Sky") };
             m_Particles = new ParticleBankComponent(RootGameObject, "ExampleContent/Particles.xml");
