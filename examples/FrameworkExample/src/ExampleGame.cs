@@ -65,6 +65,9 @@ namespace FrameworkExample
 
             AddModel("Floor", cube, materials["Floor"], Matrix.CreateScale(14f, 0.2f, 14f) * Matrix.CreateTranslation(0, -0.1f, 0));
             AddModel("Crate", cube, materials["Crate"], Matrix.CreateTranslation(0, 0.5f, 0));
+            AddModel("Mirror", cube, materials["Mirror"], Matrix.CreateScale(0.6f) * Matrix.CreateTranslation(-2f, 0.3f, 0.5f));
+            AddModel("Chrome", cube, materials["Chrome"], Matrix.CreateScale(0.6f) * Matrix.CreateTranslation(1.5f, 0.3f, 1.5f));
+            AddModel("Sign", cube, materials["Sign"], Matrix.CreateScale(0.6f, 0.6f, 0.05f) * Matrix.CreateTranslation(0f, 1.6f, -2f));
             for (int i = 0; i < 8; i++)
             {
                 float angle = i * MathHelper.TwoPi / 8;
