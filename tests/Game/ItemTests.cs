@@ -70,6 +70,36 @@ namespace MetroidGame.Tests.Game
             m_Fixture.RunFrames(30);
         }
 
+        /// <summary>Puts a pickup of the item in the player's room, under the player.</summary>
+        private void PickUp<T>(GameStateComponent state) where T : Item, new()
+        {
+            Room room = state.World.GetRoomFromPixel(state.Player.Position);
+            ItemPickup pickup = ItemPickup.Create<T>(room);
+            pickup.SetWorldRectangle(state.Player.Entity.Position - Tile.SIZE / 2, Tile.SIZE);
+            // A power-up pauses the game briefly for its jingle.
+            m_Fixture.RunFrames(30);
+        }
+
+        [Fact]
+        public void PickupsRaiseMaxHealthHealRevealTheMapAndTheLavaSuitHalvesLavaDamage()
+        {
+            GameStateComponent state = m_Fixture.StartNewGame();
+            int maxHealth = state.HealthMax, health = state.Health;
+
+            PickUp<EnergyTank>(state);
+            Assert.Equal(maxHealth + 100, state.HealthMax);
+            Assert.Contains(typeof(EnergyTank), Inventory.DiscoveredTypes);
+
+            PickUp<EnergyCharge>(state);
+            Assert.True(state.Health > health);
+
+            PickUp<Map>(state);
+            Assert.All(state.World.Rooms.Cast<Room>().Where(r => r != null), r => Assert.True(r.Discovered));
+
+            PickUp<LavaSuit>(state);
+            Assert.Equal(0.5f, state.LavaProtection);
+        }
+
         [Fact]
         public void SavedStateRoundTripsDeathsWinsDiscoveredItemsAndVolumes()
         {
