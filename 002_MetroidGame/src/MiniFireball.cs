@@ -68,7 +68,11 @@ namespace MetroidGame
             base.OnUpdate(gameTime);
         }
 
-        protected override void OnOverlapOrCollision(AfterCollision2dEventArgs e)
+        /// <summary>
+        /// Only what blocks the fireball ends it: things that let it pass, such as the player's
+        /// detector, merely overlap it and it flies on.
+        /// </summary>
+        protected override void OnCollision(AfterCollision2dEventArgs e)
         {
             Player player = this.GameState().Player;
             if (player != null && e.OtherEntity == player.Entity && !DebugSettings.PlayerInvincible)

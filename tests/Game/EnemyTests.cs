@@ -59,5 +59,21 @@ namespace MetroidGame.Tests.Game
             m_Fixture.RunFrames(30);
             Assert.True(state.Health < health, "no lava damage");
         }
+
+        [Fact]
+        public void ABarnacleFireballPassesThePlayersDetectorAndHurtsThePlayer()
+        {
+            GameStateComponent state = m_Fixture.StartNewGame();
+            m_Fixture.RunFrames(20);
+            int health = state.Health;
+            // Fired as a barnacle fires it, from two tiles left of the player's aim target.
+            MiniFireball fireball = ObjectPool.Take<MiniFireball>();
+            fireball.Entity.Position = state.Player.EnemyAimTarget - new Vector2(Tile.SIZE.X * 2, 0);
+            fireball.Entity.Velocity = new Vector2(350, 0);
+            state.World.GetRoomFromPixel(state.Player.Position).Add(fireball);
+            m_Fixture.RunFrames(30);
+            Assert.True(state.Health < health, "the fireball did not hurt the player");
+            Assert.Null(fireball.Parent);
+        }
     }
 }

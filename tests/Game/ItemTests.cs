@@ -42,6 +42,16 @@ namespace MetroidGame.Tests.Game
         }
 
         [Fact]
+        public void AShotsMuzzleFlashGoesBackToThePoolWhenItsAnimationEnds()
+        {
+            GameStateComponent state = m_Fixture.StartNewGame();
+            m_Fixture.Press(state.Player, Keys.LeftControl);
+            Assert.NotEmpty(GameFixture.All<MuzzleFlash>(state.Player));
+            m_Fixture.RunFrames(10);
+            Assert.Empty(GameFixture.All<MuzzleFlash>(state.Player));
+        }
+
+        [Fact]
         public void TheRecipesPanelCooksTheHighlightedRecipeWhenItsIngredientsAreHeld()
         {
             m_Fixture.StartNewGame();
