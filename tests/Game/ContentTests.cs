@@ -66,6 +66,26 @@ namespace MetroidGame.Tests.Game
         }
 
         [Fact]
+        public void TheBlurKeepsAUniformImagesBrightness()
+        {
+            GraphicsDevice graphics = m_Fixture.Game.GraphicsDevice;
+            var image = new RenderTarget2D(graphics, 64, 64);
+            var scratch = new RenderTarget2D(graphics, 64, 64);
+            graphics.SetRenderTarget(image);
+            graphics.Clear(new Color(128, 128, 128));
+            BlurPostProcess blur = m_Fixture.Game.RenderManager.BlurPostProcess;
+            blur.SetBlurRadius(4);
+            blur.ApplyHorizontalPass(image, scratch);
+            blur.ApplyVerticalPass(scratch, image);
+            graphics.SetRenderTarget(null);
+            var pixels = new Color[64 * 64];
+            image.GetData(pixels);
+            image.Dispose();
+            scratch.Dispose();
+            Assert.All(pixels, pixel => Assert.InRange(pixel.R, 124, 132));
+        }
+
+        [Fact]
         public void EveryShaderCompilesAsGlsl110()
         {
             string effects = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../001_TalneTixGameFramework"));

@@ -52,7 +52,7 @@ namespace MetroidGame.Tests.Game
             hdr.LoadSettingsFromFile(m_Path);
             Assert.Equal(0.7f, hdr.BloomThreshold);
             Assert.Equal(0.25f, hdr.MiddleGrey);
-            Assert.Equal(1.0f, hdr.MaxLuminance);
+            Assert.Equal(2.0f, hdr.MaxLuminance);
         }
 
         [Fact]

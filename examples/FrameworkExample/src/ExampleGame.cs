@@ -212,7 +212,7 @@ namespace FrameworkExample
             }
             m_RenderManager.CopyRenderTarget(result, null, false);
             m_RenderManager.DrawAvatars();
-            m_Graphics.BlendState = BlendState.AlphaBlend;
+            m_Graphics.BlendState = BlendState.NonPremultiplied;
             m_RenderManager.Draw2dComponents(gameTime);
         }
     }

@@ -31,7 +31,7 @@ namespace FrameworkExample
             m_Status = status;
             Game.RenderManager.Camera2d = new Camera2dComponent { Size = new Vector2(800, 480) };
 
-            m_Settings = new ListMenu(this) { Position = new Vector2(0.25f, 0.75f) };
+            m_Settings = new ListMenu(this) { Position = new Vector2(0.25f, 0.55f) };
             var blur = new SimpleIntMenuItem(m_Settings, "Blur radius: ") { MinValue = 1, MaxValue = 8, Value = BlurRadius };
             blur.OnChanged = value => BlurRadius = value;
             var safeArea = new SimpleBoolMenuItem(m_Settings, "Safe area: ");
