@@ -49,8 +49,15 @@ namespace TalneTix.GameFramework
 
         protected void Avatar_Loaded(IAsyncResult result)
         {
-            // EndGetFromGamer throws here if the request failed.
-            Description = AvatarDescription.EndGetFromGamer(result);
+            // EndGetFromGamer throws here if the request failed; a random avatar stands in then.
+            try
+            {
+                Description = AvatarDescription.EndGetFromGamer(result);
+            }
+            catch (Exception)
+            {
+                Randomize();
+            }
         }
 
         public static readonly float STANDARD_HEIGHT = 1.550995f;

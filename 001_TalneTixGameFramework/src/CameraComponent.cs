@@ -14,6 +14,7 @@ namespace TalneTix.GameFramework {
 			View = Matrix.CreateLookAt(new Vector3(0, 0, 2), Vector3.Zero, Vector3.Up);
 			ViewInverse = Matrix.Invert(View);
 			Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(60), 1.778f, 0.1f, 30f);
+			UpdateViewPlanes();
 		}
 
 		/// <summary>

@@ -25,8 +25,8 @@ namespace TalneTix.GameFramework
         public Coroutine(Func<int, Command> targetMethod)
         {
             this.Delegate = targetMethod;
-            // Owner is null unless the target method belongs to a GameObject, and Start then
-            // throws a NullReferenceException at IsInScene.
+            // Owner is null unless the target method belongs to a GameObject; Start then leaves
+            // step 0 for the next frame.
             this.Owner = this.Delegate.Target as GameObject;
         }
 
@@ -54,7 +54,7 @@ namespace TalneTix.GameFramework
         {
             if (this.IsStarted) return;
             this.StartOnNextFrame();
-            if (this.Owner.IsInScene())
+            if (this.Owner != null && this.Owner.IsInScene())
             {
                 this.ExecuteStep();
             }

@@ -109,6 +109,11 @@ namespace TalneTix.GameFramework
 				}
 				gameTime = m_SuspendedTime;
 			}
+			else
+			{
+				// Cleared on resume, so the next suspension freezes the time it starts at.
+				m_SuspendedTime = null;
+			}
 
 			// The Locator refreshes first so every manager after it sees this frame's gathered
 			// components.

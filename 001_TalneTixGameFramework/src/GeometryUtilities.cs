@@ -102,8 +102,8 @@ namespace TalneTix.GameFramework
 			Vector3? returnPoint = null;
 			float minDistance = float.PositiveInfinity;
 
-			// These are the infinite planes through the faces, so a hit can lie outside the face
-			// itself.
+			// These are the infinite planes through the faces, so a hit beside the face itself is
+			// skipped below.
 			Plane[] planes = GetBoxPlanes(box);
 			foreach (Plane plane in planes)
 			{
@@ -112,7 +112,11 @@ namespace TalneTix.GameFramework
 				// EPSILON prevents really close distances to 0 from counting.
 				if (distance.HasValue && distance < minDistance && distance > EPSILON)
 				{
-					returnPoint = ray.Position + ray.Direction * distance.Value;
+					Vector3 point = ray.Position + ray.Direction * distance.Value;
+					// A little slack keeps points that rounding puts just off the face.
+					if (new BoundingBox(box.Min - new Vector3(0.001f), box.Max + new Vector3(0.001f)).Contains(point) == ContainmentType.Disjoint)
+						continue;
+					returnPoint = point;
 					// Only a strictly closer hit replaces the current one, so the result is the
 					// nearest plane hit ahead of the origin.
 					minDistance = (float)distance;
@@ -235,9 +239,9 @@ namespace TalneTix.GameFramework
 		{
 			// Create a matrix array big enough to hold all bone transforms
 			Matrix[] boneTransforms = Resources.MatrixArrays.Take();
-			// The box starts at the default (zero) value, and every instance box below is merged
-			// into it.
-			BoundingBox box = new BoundingBox();
+			// The box starts empty (inverted), and every instance box below is merged into it; with
+			// no models the zero box is returned.
+			BoundingBox box = new BoundingBox(new Vector3(float.MaxValue), new Vector3(float.MinValue));
 			BoundingSphere meshSphere, instanceSphere;
 			BoundingBox instanceBox;
 
@@ -268,7 +272,7 @@ namespace TalneTix.GameFramework
 					mSphere.Transform(ref boneTransforms[mesh.ParentBone.Index], out meshSphere);
 
 					// Compute bounding boxes for all instances
-					for (int j = 0; j < wrapper.Instances.Length; j++)
+					for (int j = 0; j < wrapper.Count; j++)
 					{
 						// Transform the mesh sphere into world space for this instance
 						meshSphere.Transform(ref wrapper.Instances[j].Transform, out instanceSphere);
@@ -322,7 +326,7 @@ namespace TalneTix.GameFramework
 			// The array goes back to the pool even if it was resized, so the pool may later hand
 			// out a longer array.
 			Resources.MatrixArrays.GiveBack(boneTransforms);
-			return box;
+			return box.Min.X > box.Max.X ? new BoundingBox() : box;
 		}
 
 		/// <summary>

@@ -52,7 +52,7 @@ namespace TalneTix.GameFramework
         {
             m_SettingsPath = path;
 
-            StreamReader fileReader = File.OpenText(path);
+            using StreamReader fileReader = File.OpenText(path);
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             readerSettings.DtdProcessing = DtdProcessing.Ignore;
             readerSettings.XmlResolver = null;

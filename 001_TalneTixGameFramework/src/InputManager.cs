@@ -58,14 +58,14 @@ namespace TalneTix.GameFramework
             }                        
 
             // Every handler receives the same context, in the order the locator returns them; a
-            // null HandleInput is skipped.
+            // null HandleInput, or a handler made inactive earlier this frame, is skipped.
             List<FrameworkComponent> componentList = m_RootObject.Game.Locator.GetComponents(typeof(InputHandlerComponent));
 
             for (int i = 0; i < componentList.Count; i++)
             {
                 InputHandlerComponent input = (InputHandlerComponent)componentList[i];
 
-                if (input.HandleInput != null) input.HandleInput(m_InputContext);
+                if (input.IsActive && input.HandleInput != null) input.HandleInput(m_InputContext);
             }            
         }
        

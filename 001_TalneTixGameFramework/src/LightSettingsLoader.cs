@@ -19,7 +19,7 @@ namespace TalneTix.GameFramework
 			string path,
 			LightingParameters lights)
 		{
-			StreamReader reader = File.OpenText(path);
+			using StreamReader reader = File.OpenText(path);
 			XmlReaderSettings settings = new XmlReaderSettings();
 			// DTDs are refused and no resolver is set, so the file cannot pull in outside entities
 			// or documents.
@@ -54,8 +54,7 @@ namespace TalneTix.GameFramework
 				ParsingUtilities.GetXmlFloatValue(document.Root.Element("Point1"), "Radius", ref lights.Points[1].Radius);
 			}
 
-			// The reader is closed only on success, so a parse exception leaves the file handle
-			// open.
+			// The using declaration closes the reader too when parsing throws.
 			reader.Close();
 		}
 

@@ -63,13 +63,13 @@ namespace TalneTix.GameFramework
 
         private void UpdateTransform()
         {
-            // With equal points the distance is zero, and dividing by it makes delta NaN.
+            // With equal points the distance is zero; delta is then taken as down, for no turn.
             Vector3 delta = m_PointB - m_PointA;
             float distance = delta.Length();
             // Scales the unit model along Y to the line's length first; the rotation is applied
             // after it and the translation last.
             m_LineTransform.World = Matrix.CreateScale(1, distance, 1);
-            delta /= distance;
+            delta = distance > 0 ? delta / distance : Vector3.Down;
 
             // The angle is measured from the down vector, which is taken as the model's own axis.
             float angle = (float)Math.Acos(Vector3.Dot(Vector3.Down, delta));

@@ -68,6 +68,8 @@ namespace TalneTix.GameFramework
             {
                 SpriteAnimation animClone = anim.Clone();
                 animClone.Owner = clone;
+                if (anim == this.CurrentAnimation)
+                    clone.CurrentAnimation = animClone;
                 clone.Animations.Add(animClone.Name, animClone);                
             }
             // The memberwise copy still carries the original's Owner, so the clone is passed to

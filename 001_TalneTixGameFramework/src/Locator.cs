@@ -81,7 +81,7 @@ namespace TalneTix.GameFramework
                 var c = oldComps[i];
 				var type = c.GetType();
 				int typeIndex = c.TypeIndex;
-				while(m_ComponentLists.Count - 1 < typeIndex)
+				while(m_ComponentLists.Count - 1 < Math.Max(typeIndex, Math.Max(m_RenderableTypeIndex, m_Renderable2dTypeIndex)))
 				{
 					m_ComponentLists.Add(new List<FrameworkComponent>());
 				}

@@ -45,7 +45,7 @@ namespace TalneTix.GameFramework
         /// </summary>
         private void LoadMaterialSet( string materialsPath )
         {
-            StreamReader fileReader = File.OpenText(materialsPath);
+            using StreamReader fileReader = File.OpenText(materialsPath);
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             readerSettings.DtdProcessing = DtdProcessing.Ignore;
             readerSettings.XmlResolver = null;

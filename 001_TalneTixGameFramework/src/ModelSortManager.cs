@@ -138,6 +138,12 @@ namespace TalneTix.GameFramework
                 {
                     model.Tag = new ModelTag(model);
                 }
+                else if (model.Tag is ModelAnimationData)
+                {
+                    ModelTag tag = new ModelTag(model);
+                    tag.AnimationData = (ModelAnimationData)model.Tag;
+                    model.Tag = tag;
+                }
 
                 ModelAndMaterial modelAndMaterial = new ModelAndMaterial(((ModelTag)model.Tag).Index, material.Index);
 

@@ -188,7 +188,7 @@ namespace TalneTix.GameFramework
 			string[] pairList = nameValueText.Split('\n');
 			foreach (string pair in pairList)
 			{
-				string[] splitPair = pair.Split('=');
+				string[] splitPair = pair.Split(new char[] { '=' }, 2);
 				string name = splitPair[0].Trim();
 				string value = splitPair[1].Trim();
 				if (pairs.ContainsKey(name))

@@ -92,7 +92,7 @@ namespace TalneTix.GameFramework
             // if this load fails.
             m_DefinitionsPath = path;
 
-            StreamReader reader = File.OpenText(path);
+            using StreamReader reader = File.OpenText(path);
 
             // DTD processing is prohibited and there is no resolver. A file that declares a DTD
             // fails to load instead of pulling in outside content.

@@ -235,8 +235,9 @@ namespace TalneTix.GameFramework
             if (currentScreenComponent.TransitionState == ScreenTransitionState.Off)
             {
                // Removing an item while iterating forward shifts the next popup into the current
-               // index, so that popup waits a frame.
+               // index, so the index steps back to time that popup this frame too.
                RemoveScreen(currentScreenComponent);
+               popupIndex--;
             }
          }
 

@@ -93,11 +93,11 @@ namespace TalneTix.GameFramework
                 return;
             }
             //Initialize a render target for each cascade
-            if (ShadowTargets == null)
+            if (ShadowTargets == null || ShadowTargets.Length < cascadeDepths.Length)
             {
                 // Existing targets are reused and disposed one by one; an array from an earlier
-                // call with fewer cascades would overflow on a later call with more.
-                ShadowTargets = new RenderTarget2D[cascadeDepths.Length];
+                // call with fewer cascades grows to hold the new ones.
+                Array.Resize(ref ShadowTargets, cascadeDepths.Length);
             }
             for (int i = 0; i < cascadeDepths.Length; i++)
             {

@@ -20,7 +20,7 @@ namespace TalneTix.GameFramework
          // the up vector. Light running parallel to Vector3.Up gives a degenerate matrix.
          Microsoft.Xna.Framework.Matrix view =
             Microsoft.Xna.Framework.Matrix.CreateLookAt
-               (Microsoft.Xna.Framework.Vector3.Zero, -lightDirection,
+               (Microsoft.Xna.Framework.Vector3.Zero, lightDirection,
                   Microsoft.Xna.Framework.Vector3.Up);
 
          // No translation is applied for the camera frustum.

@@ -22,7 +22,7 @@ namespace TalneTix.GameFramework
             m_Owner = owner;
 
             m_CueMappings = new Dictionary<string, SoundCueInstance[]>();
-            StreamReader sr = File.OpenText(cueFilePath);
+            using StreamReader sr = File.OpenText(cueFilePath);
             XDocument xml = XDocument.Load(sr);
 
             IEnumerable<XElement> cues =

@@ -144,8 +144,8 @@ namespace TalneTix.GameFramework
       /// <returns>The new clone.</returns>
       public SpriteComponent Clone ()
       {
-         // MemberwiseClone copies references, so the Texture and the CurrentAnimation reference
-         // are shared with the original.
+         // MemberwiseClone copies references, so the Texture is shared with the original; the
+         // CurrentAnimation reference is pointed at the clone's own copy below.
          SpriteComponent newClone = (SpriteComponent) MemberwiseClone();
          
          // Remove the reference to the animations list that is a result of the MemberWiseClone()
@@ -155,12 +155,12 @@ namespace TalneTix.GameFramework
          // animations with the same Name throw here.
          foreach (SpriteAnimation oldAnimation in Animations.Values)
          {
-            // CurrentAnimation in the clone still refers to the original's animation, not the new
-            // copy.
             SpriteAnimation newAnimation = oldAnimation.Clone ();
             // Setting the owner makes the cloned animation drive the clone and not the original
             // sprite.
             newAnimation.Owner = newClone;
+            if (oldAnimation == m_CurrentAnimation)
+               newClone.m_CurrentAnimation = newAnimation;
             newClone.Animations.Add (newAnimation.Name, newAnimation);
          }
 

@@ -128,6 +128,9 @@ namespace TalneTix.GameFramework
             }
             else
             {
+                // Rounded to the printed places first, so 1.996 with 2 places carries into "2.00".
+                double scale = Math.Pow(10, decimal_places);
+                float_val = (float)(Math.Round(float_val * scale, MidpointRounding.AwayFromZero) / scale);
                 // The cast truncates toward zero. For values such as -0.25 the integer part is 0,
                 // which prints no sign, so the '-' is added here.
                 int int_val = (int)float_val;

@@ -58,14 +58,13 @@ namespace MetroidGame
 			{
 				ExitRoom.Boundaries &= ~RoomBoundaries.DoorLeft;
 				ExitRoom.Boundaries |= RoomBoundaries.CapLeft;
-				// Takes away all boundary flags of the neighbour room, not only the matching door.
-				DestinationRoom.Boundaries = RoomBoundaries.None;
+				DestinationRoom.Boundaries &= ~RoomBoundaries.DoorRight;
 			}
 			else
 			{
 				ExitRoom.Boundaries &= ~RoomBoundaries.DoorRight;
 				ExitRoom.Boundaries |= RoomBoundaries.CapRight;
-				DestinationRoom.Boundaries = RoomBoundaries.None;
+				DestinationRoom.Boundaries &= ~RoomBoundaries.DoorLeft;
 			}
 		}
 	}

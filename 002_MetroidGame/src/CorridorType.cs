@@ -27,7 +27,7 @@ namespace MetroidGame
 		/// </summary>
 		public CorridorType(string corridorTypePath)
 		{
-			Name = Path.GetFileNameWithoutExtension(corridorTypePath);
+			Name = Path.GetFileNameWithoutExtension(corridorTypePath.TrimEnd('\\', '/'));
 
 			string infPath = Path.Combine(corridorTypePath, "Metadata.inf");
 			if(File.Exists(infPath))

@@ -62,10 +62,10 @@ namespace MetroidGame
 		// Move this guy to the starting position for this Room
 		public virtual void ResetPosition()
 		{
-			// m_StartPosition is taken as a center, and the box is offset by half its size minus
-			// one pixel to place it there.
+			// m_StartPosition is the top-left corner, so the box centre goes half its size minus
+			// one pixel below and right of it.
 			Vector2 sizeDelta = ShotTargetEntity.Box.Size - new Vector2(1, 1);
-			ShotTargetEntity.Position = m_StartPosition - sizeDelta / 2;
+			ShotTargetEntity.Position = m_StartPosition + sizeDelta / 2;
 			// Room membership is updated before subscribers move, so sprites follow in the right
 			// room.
 			GameUtilities.ChangeRoomsIfNeeded(this, ShotTargetEntity.Position);

@@ -23,6 +23,7 @@ namespace MetroidGame
         {
             // The item and sprite are created only the first time. After a pickup, Item is set to
             // null, so a new one is taken from the pool the next time this drop is reused.
+            bool isFirstUse = Sprite == null;
             if (Item == null)
             {
                 Item = (T)ObjectPool.Take(typeof(T));
@@ -72,16 +73,16 @@ namespace MetroidGame
             Entity.IsEnabled = true;
 
             // Scales about the center: shifting by half the size difference keeps the sprite, and
-            // its offset from the entity, centered. This scaling repeats on every reuse, so the
-            // size is multiplied by ItemDropScale again each time.
+            // its offset from the entity, centered. Only the first use scales; a reused drop
+            // keeps the size it has.
             var oldSize = Sprite.Size;
-            var newSize = oldSize * Item.ItemDropScale;
+            var newSize = oldSize * (isFirstUse ? Item.ItemDropScale : 1f);
             Sprite.Size = newSize;
             Sprite.TopLeft += (oldSize - newSize) / 2;
             Entity.PositionSubscribers[0].OffsetFromEntityCenter += (oldSize - newSize) / 2;
 
             // Make entity size equal to spirte size.
-            Entity.Box.Size = oldSize * Item.ItemDropScale;
+            Entity.Box.Size = newSize;
 
             // The drop cannot be picked up until AvailabilityDelay finishes 0.4 s later, so it is
             // not grabbed the moment it appears.

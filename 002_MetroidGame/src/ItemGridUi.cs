@@ -86,8 +86,10 @@ namespace MetroidGame
 
                 if ( m_Renderable.Visible )
                 {
-                    // Both showing and hiding return the selection to the top-left slot.
+                    // Both showing and hiding return the selection to the top-left slot, where the
+                    // quickslot hint shows.
                     m_Selection = new Point(0, 0);
+                    m_QuickslotHintText.C.Visible = true;
                     Item selectedItem = GetSelectedItem();
                     InfoPanel.ShowItem(selectedItem);
                     RecipesPanel.SetFrom(selectedItem);
@@ -304,7 +306,7 @@ namespace MetroidGame
                 {
                     if ( selectedItem.Type == ItemType.Equippable )
                     {
-                        var previouslyEquipped = selectedItem.IsEquipped.Value;
+                        var previouslyEquipped = selectedItem.IsEquipped;
 
                         // A null IsEquipped stays null. Otherwise the flag is flipped, and the new
                         // value picks the equip or unequip sound.
@@ -497,7 +499,7 @@ namespace MetroidGame
                 // Once Items runs out, the remaining slots are set from null.
                 itemSlot.Icon.SetFrom(item);
 
-                if ( item == Inventory.WieldedItem )
+                if ( null != item && item == Inventory.WieldedItem )
                 {
                     itemSlot.IsBackgroundSelected = true;
                 }

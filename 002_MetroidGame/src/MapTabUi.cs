@@ -60,6 +60,7 @@ namespace MetroidGame
             HereSprite.C.Size = new Vector2(6, 6);
             HereSprite.C.Texture = uiElementsSheet.Texture;
             HereSprite.C.SourceRectangle = uiElementsSheet.SourceRectangle("MapCurrentPositionMarker");
+            HereSprite.C.Visible = false;
 
             m_GameState = this.GameState();
 

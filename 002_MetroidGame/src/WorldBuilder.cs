@@ -380,7 +380,8 @@ namespace MetroidGame
             int roomsRemaining = RandomUtilities.Between(CRITICAL_PATH_ROOMS_MIN, CRITICAL_PATH_ROOMS_MAX);
             Corridor startCorridor = m_MapTemplate.TryCreateCorridor(null, ScrollingType.Horizontal,
                                                                      CORRIDOR_SIZE_DISTRIBUTION.FromDistribution(), roomsRemaining * 2);
-            startCorridor.RandomizeRooms(MapDatabase.RoomDefinitions.Where(rd => rd.CorridorType.HasStartingRooms && !rd.IsStartingRoom));
+            startCorridor.RandomizeRooms(MapDatabase.RoomDefinitions.Where(rd => rd.CorridorType.HasStartingRooms && !rd.IsStartingRoom
+                                                                             && rd.ScrollType == ScrollingType.Horizontal && !rd.IsItemRoom && !rd.IsWinRoom));
 
             // The entrance room is swapped for a starting-room definition of the same corridor
             // type. The player start position is taken from that room later.
@@ -454,9 +455,8 @@ namespace MetroidGame
             Corridor winCorridor = m_MapTemplate.TryCreateCorridor(winExit, ScrollingType.Horizontal, 1, 1)
                                    ?? m_MapTemplate.TryCreateCorridor(winExit, ScrollingType.Vertical, 1, 1);
             
-            // Only horizontal win definitions are offered here, whichever scroll type the win
-            // corridor ended up with.
-            winCorridor.RandomizeRooms(MapDatabase.RoomDefinitions.Where(rd => rd.ScrollType == ScrollingType.Horizontal && rd.IsWinRoom));
+            // The win definitions offered match the scroll type the win corridor ended up with.
+            winCorridor.RandomizeRooms(MapDatabase.RoomDefinitions.Where(rd => rd.ScrollType == winCorridor.ScrollType && rd.IsWinRoom));
             
             // Randomly place items around the main path
             for (int itemPathsLeft = RandomUtilities.Between(ITEM_PATHS_MIN, ITEM_PATHS_MAX); itemPathsLeft > 0; --itemPathsLeft)

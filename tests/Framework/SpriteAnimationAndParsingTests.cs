@@ -60,6 +60,20 @@ namespace MetroidGame.Tests.Framework
         }
 
         [Fact]
+        public void ACloneDrivesItsOwnCopyOfTheCurrentAnimation()
+        {
+            var sprite = new SpriteComponent();
+            SpriteAnimation run = Animation("Run", true, 0.1f, 0.2f);
+            run.Owner = sprite;
+            sprite.Animations.Add("Run", run);
+            sprite.CurrentAnimation = run;
+
+            SpriteComponent clone = sprite.Clone();
+            Assert.Same(clone.Animations["Run"], clone.CurrentAnimation);
+            Assert.Same(clone, clone.CurrentAnimation.Owner);
+        }
+
+        [Fact]
         public void ParsingReadsInvariantNumbersVectorsAndNameValueLines()
         {
             var element = XElement.Parse("<S><Size><X>1.5</X><Y>2</Y></Size><On>TRUE</On><Count>7</Count></S>");

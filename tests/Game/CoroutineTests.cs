@@ -47,6 +47,14 @@ namespace MetroidGame.Tests.Game
         }
 
         [Fact]
+        public void ACoroutineOfNoGameObjectStarts()
+        {
+            var coroutine = new Coroutine(step => Command.Stop());
+            coroutine.Start();
+            Assert.True(coroutine.IsRunning());
+        }
+
+        [Fact]
         public void CoroutinesWaitFramesJumpWaitSecondsAndStop()
         {
             var stepper = new Stepper(m_Fixture.Game.RootGameObject);

@@ -38,6 +38,34 @@ namespace MetroidGame.Tests.Game
         }
 
         [Fact]
+        public void ASecondSuspensionFreezesTheTimeItStartsAtAndInactiveHandlersGetNoInput()
+        {
+            // F9 suspends, F10 resumes; the game keeps running in between.
+            System.TimeSpan seen = System.TimeSpan.Zero;
+            var clock = new GameObject("Clock", m_Fixture.Game.RootGameObject);
+            clock.AddComponent(new UpdateableComponent(time => seen = time.TotalGameTime));
+            m_Fixture.Game.IsSuspended = true;
+            m_Fixture.RunFrames(2);
+            System.TimeSpan firstSuspension = seen;
+            m_Fixture.Game.IsSuspended = false;
+            m_Fixture.RunFrames(5);
+            m_Fixture.Game.IsSuspended = true;
+            m_Fixture.RunFrames(2);
+            m_Fixture.Game.IsSuspended = false;
+            Assert.True(seen > firstSuspension, "the second suspension went back to the first one's time");
+
+            // A handler that an earlier handler turns off in the same frame gets no input.
+            int calls = 0;
+            var later = new InputHandlerComponent(context => calls++);
+            clock.AddComponent(new InputHandlerComponent(context => later.IsActive = false));
+            new GameObject("Later", clock).AddComponent(later);
+            m_Fixture.Game.Locator.Update();
+            m_Fixture.Game.InputManager.Update(new Microsoft.Xna.Framework.GameTime());
+            clock.Remove();
+            Assert.Equal(0, calls);
+        }
+
+        [Fact]
         public void TheTestWorldIsFiveRoomsOfTheSearchedName()
         {
             if (m_Fixture.Screen<MainMenuScreen>() == null)

@@ -48,6 +48,13 @@ namespace MetroidGame.Tests.Game
             Assert.True(fired, "the barnacle did not fire");
             Assert.True(fishTurned, "the spike fish did not turn at a wall");
 
+            // Back in its room, a crawler goes back to where the world placed it.
+            Vector2 placed = crawler.ShotTargetEntity.Box.TopLeft;
+            crawler.SetWorldRectangle(placed, Tile.SIZE);
+            m_Fixture.RunFrames(10);
+            crawler.ResetPosition();
+            Assert.True(Vector2.Distance(placed, crawler.ShotTargetEntity.Box.TopLeft) < 1);
+
             Assert.False(crawler.DoDamage(10));
             Assert.True(crawler.DoDamage(100));
             m_Fixture.RunFrames(3);

@@ -80,6 +80,41 @@ namespace MetroidGame.Tests.Game
             m_Fixture.RunFrames(30);
         }
 
+        [Fact]
+        public void ConfirmOnAnUnsetEquippableKeepsTheGridGoingAndEmptySlotsAreNotHighlighted()
+        {
+            m_Fixture.StartNewGame();
+            LavaSuit suit = Item.Take<LavaSuit>();
+            Inventory.Add(suit);
+            suit.IsEquipped = null;
+            m_Fixture.Press(m_Fixture.Screen<GameplayScreen>(), Keys.I);
+            m_Fixture.RunFrames(30);
+            ItemGridUi grid = GameFixture.All<ItemGridUi>(m_Fixture.Game.ScreenManager.Popups).Single();
+            Assert.Same(suit, GameFixture.Invoke(grid, "GetSelectedItem"));
+
+            m_Fixture.Press(grid, Keys.Enter);
+            Assert.Null(suit.IsEquipped);
+
+            Inventory.WieldedItem = null;
+            m_Fixture.RunFrames(1);
+            Assert.DoesNotContain(GameFixture.All<ItemSlotUi>(grid), s => s.IsBackgroundSelected);
+
+            m_Fixture.Press(GameFixture.All<PausePopup>(m_Fixture.Game.ScreenManager.Popups).Single(), Keys.Escape);
+            m_Fixture.RunFrames(30);
+        }
+
+        [Fact]
+        public void AReusedDropKeepsItsScaledSize()
+        {
+            m_Fixture.StartNewGame();
+            var drop = ObjectPool.Take<ItemDrop<Silicate>>();
+            Microsoft.Xna.Framework.Vector2 size = drop.Sprite.Size;
+            ObjectPool.GiveBack(drop);
+            Assert.Same(drop, ObjectPool.Take<ItemDrop<Silicate>>());
+            Assert.Equal(size, drop.Sprite.Size);
+            Assert.Equal(size, drop.Entity.Box.Size);
+        }
+
         /// <summary>Puts a pickup of the item in the player's room, under the player.</summary>
         private void PickUp<T>(GameStateComponent state) where T : Item, new()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TalneTix.GameFramework;
@@ -35,6 +36,33 @@ namespace MetroidGame.Tests.Game
             Vector3 top = Vector3.Transform(new Vector3(0, 2, 0), skin[1]);
             Assert.Equal(-(float)Math.Sin(0.6), top.X, 3);
             Assert.Equal(1 + (float)Math.Cos(0.6), top.Y, 3);
+        }
+
+        [Fact]
+        public void AnInstancedSkinnedModelIsSortedAndTheSceneExtentsHoldOnlyTheModels()
+        {
+            var owner = new GameObject("Sorted", m_Fixture.Game.RootGameObject);
+            var materials = new MaterialSetComponent(owner, System.IO.Path.Combine(AppContext.BaseDirectory, "Data", "Framework.xml"));
+            // A model of its own, its tag still holding the animation data, out of the scene.
+            var content = new Microsoft.Xna.Framework.Content.ContentManager(m_Fixture.Game.Services, "");
+            var instance = new GameObject("Instance");
+            instance.AddComponent(new PreTransformComponent(Matrix.CreateTranslation(50, 0, 0)));
+            var component = new InstancedModelComponent { Model = content.Load<Model>("GameFrameworkContent/Models/SkinnedBar"), Material = materials["Stone"] };
+            instance.AddComponent(component);
+
+            var sorter = new ModelSortManager(m_Fixture.Game.RootGameObject);
+            sorter.Sort(new List<FrameworkComponent> { component }, new List<FrameworkComponent>());
+            BoundingBox extents = GeometryUtilities.GetExtents(sorter);
+            Assert.Equal(1, sorter.InstancedModelBuffers[0].Count);
+            Assert.True(extents.Min.X > 40, "the extents reach " + extents.Min.X);
+
+            // More cascades on a second start than on the first.
+            var shadows = new ShadowManager(m_Fixture.Game.RootGameObject);
+            shadows.InitializeShadows(5f);
+            shadows.InitializeShadows(5f, 15f);
+            Assert.Equal(2, shadows.ShadowTargets.Length);
+            content.Dispose();
+            owner.Remove();
         }
 
         [Fact]

@@ -36,6 +36,8 @@ namespace MetroidGame.Tests.Game
             Assert.Contains(MapDatabase.CorridorTypes, ct => ct.HasStartingRooms && ct.RoomDefinitions.Exists(rd => !rd.IsStartingRoom));
             Assert.Contains(MapDatabase.RoomDefinitions, rd => rd.IsWinRoom && rd.ScrollType == ScrollingType.Horizontal);
             Assert.Contains(MapDatabase.CorridorTypes, ct => ct.HasHorizontalRooms && ct.HasVerticalRooms && ct.HasItemRooms);
+            // A folder path may end in a separator.
+            Assert.Equal("Win", new CorridorType(Path.Combine("Content", "Maps", "Win") + "/").Name);
             foreach (CorridorType corridorType in MapDatabase.CorridorTypes)
                 Assert.True(corridorType.LightColor.HasValue, corridorType.Name + " has no light");
             foreach (RoomDefinition room in MapDatabase.RoomDefinitions)

@@ -52,6 +52,13 @@ namespace MetroidGame.Tests.Game
                     }
                 }
             }
+            // Seed 94 leaves room only for the vertical win corridor; its rooms take vertical
+            // win layouts.
+            DebugSettings.MapSeed = 94;
+            WorldBuilder.Clear();
+            Room[] winRooms = BuildWorld(menu, gameState).Rooms.Cast<Room>().Where(r => r != null && r.Definition.IsWinRoom).ToArray();
+            Assert.Contains(winRooms, r => r.ScrollType == ScrollingType.Vertical);
+            Assert.All(winRooms, r => Assert.Equal(r.ScrollType, r.Definition.ScrollType));
             DebugSettings.MapSeed = null;
         }
 
