@@ -206,12 +206,13 @@ namespace MetroidGame
                 return;
             }
 
-            // Escape or Start does not return after Close, so a tab key pressed in the same frame
-            // is still handled afterwards.
+            // Escape or Start returns after Close, so a tab key pressed in the same frame does not
+            // show a tab again.
             if (inputContext.IsSinglePress(Keys.Escape) ||
                 inputContext.IsSinglePress(Buttons.Start))
             {
                 Close();
+                return;
             }
 
             // Pressing the key of the tab already shown closes the popup; any other tab key

@@ -121,6 +121,7 @@ namespace MetroidGame
 				// not kill falls through to the normal impact.
 				if (killedEnemy)
 				{
+					Entity.Shape.Position += new Vector2(100 * 1000, 0);
 					ObjectPool.GiveBack(this);
 					return;
 				}

@@ -68,14 +68,13 @@ namespace MetroidGame
 
         public void AddRandomLavaSmoke(Vector2 position)
         {
-            Position = position;
-
             m_Velocity.X = RandomUtilities.Between(-128, 128);
             m_Velocity.Y = RandomUtilities.Between(-192, -32);
 
             m_Sprite.Size = RandomUtilities.Between(
                 new Vector2(48f, 48f),
                 new Vector2(128f, 128f));
+            Position = position;
 
             m_LifeDurationSeconds = 1;
             m_AlphaCurveExponent = 0.30;
@@ -84,14 +83,13 @@ namespace MetroidGame
 
         public void AddRandomFootstepSmoke(Vector2 position)
         {
-            Position = position;
-
             m_Velocity.X = RandomUtilities.Between(-128, 128);
             m_Velocity.Y = RandomUtilities.Between(-100, -32);
 
             m_Sprite.Size = RandomUtilities.Between(
                 new Vector2(48f, 48f),
                 new Vector2(80f, 80f));
+            Position = position;
 
             m_LifeDurationSeconds = 0.5f;
             m_AlphaCurveExponent = 0.8;
