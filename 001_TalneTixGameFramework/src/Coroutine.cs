@@ -25,8 +25,8 @@ namespace TalneTix.GameFramework
         public Coroutine(Func<int, Command> targetMethod)
         {
             this.Delegate = targetMethod;
-            // Owner is null unless the target method belongs to a GameObject; Start then leaves
-            // step 0 for the next frame.
+            // Owner is null unless the target method belongs to a GameObject; Start then only
+            // marks the coroutine started, without running step 0.
             this.Owner = this.Delegate.Target as GameObject;
         }
 

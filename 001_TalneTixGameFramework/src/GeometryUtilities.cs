@@ -103,7 +103,8 @@ namespace TalneTix.GameFramework
 			float minDistance = float.PositiveInfinity;
 
 			// These are the infinite planes through the faces, so a hit beside the face itself is
-			// skipped below.
+			// skipped below. A little slack keeps points that rounding puts just off the face.
+			BoundingBox faces = new BoundingBox(box.Min - new Vector3(0.001f), box.Max + new Vector3(0.001f));
 			Plane[] planes = GetBoxPlanes(box);
 			foreach (Plane plane in planes)
 			{
@@ -113,8 +114,7 @@ namespace TalneTix.GameFramework
 				if (distance.HasValue && distance < minDistance && distance > EPSILON)
 				{
 					Vector3 point = ray.Position + ray.Direction * distance.Value;
-					// A little slack keeps points that rounding puts just off the face.
-					if (new BoundingBox(box.Min - new Vector3(0.001f), box.Max + new Vector3(0.001f)).Contains(point) == ContainmentType.Disjoint)
+					if (faces.Contains(point) == ContainmentType.Disjoint)
 						continue;
 					returnPoint = point;
 					// Only a strictly closer hit replaces the current one, so the result is the
