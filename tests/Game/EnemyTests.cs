@@ -18,7 +18,9 @@ namespace MetroidGame.Tests.Game
         [Fact]
         public void EnemiesCrawlSwimFireAndBurstIntoChunksAndLavaBurns()
         {
-            // The debug test world (F7): gauntlet rooms holding every enemy and a lava pit.
+            // The debug test world (F7): gauntlet rooms holding every enemy and a lava pit. The
+            // player is kept from harm until the lava.
+            DebugSettings.PlayerInvincible = true;
             if (m_Fixture.Screen<MainMenuScreen>() == null)
                 m_Fixture.Game.ScreenManager.TransitionTo(new MainMenuScreen(m_Fixture.Game.ScreenManager));
             m_Fixture.RunFrames(2);
@@ -31,7 +33,6 @@ namespace MetroidGame.Tests.Game
             SpikeFish fish = GameFixture.All<SpikeFish>(room).First();
             FireBarnacle barnacle = GameFixture.All<FireBarnacle>(room).First();
 
-            DebugSettings.PlayerInvincible = true;
             Vector2 crawlerStart = crawler.Position;
             float fishDirection = fish.ShotTargetEntity.Velocity.X;
             bool fishTurned = false, fired = false;
@@ -42,7 +43,6 @@ namespace MetroidGame.Tests.Game
                 fired |= GameFixture.All<MiniFireball>(room).Length > 0;
                 fishTurned |= fish.ShotTargetEntity.Velocity.X * fishDirection < 0;
             }
-            DebugSettings.PlayerInvincible = false;
 
             Assert.NotEqual(crawlerStart, crawler.Position);
             Assert.True(fired, "the barnacle did not fire");
@@ -60,6 +60,11 @@ namespace MetroidGame.Tests.Game
             m_Fixture.RunFrames(3);
             Assert.NotEmpty(GameFixture.All<EnemyChunk>(room));
 
+            // The barnacle and its fireballs leave, so only the lava can hurt the player.
+            barnacle.Remove();
+            foreach (MiniFireball fireball in GameFixture.All<MiniFireball>(room))
+                fireball.Remove();
+            DebugSettings.PlayerInvincible = false;
             LavaTile01 lava = room.Tiles.Cast<Tile>().OfType<LavaTile01>().First();
             int health = state.Health;
             state.Player.Entity.Position = room.GetTilePosition(lava.GridPosition.X, lava.GridPosition.Y) + Tile.SIZE / 2;
