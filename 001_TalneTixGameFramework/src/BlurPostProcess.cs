@@ -97,10 +97,9 @@ namespace TalneTix.GameFramework
 			{
 				// 1D normal distribution; the horizontal and vertical passes 
 				// together make up the full 2D blur. 
-				double pass1 = 1d / System.Math.Sqrt(2 * MathHelper.Pi * u2); 
-				double pass2 = System.Math.Exp(-(i * i / (2 * (u2)))); 
-				double result = pass1 * pass2; 
-				m_SampleWeights[i] = (float)result; 
+				double normalization = 1d / System.Math.Sqrt(2 * MathHelper.Pi * u2); 
+				double falloff = System.Math.Exp(-(i * i / (2 * (u2)))); 
+				m_SampleWeights[i] = (float)(normalization * falloff); 
 			} 
 			m_Shader.Parameters["gSampleWeights"].SetValue(m_SampleWeights); 
 		}

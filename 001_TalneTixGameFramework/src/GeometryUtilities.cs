@@ -351,11 +351,11 @@ namespace TalneTix.GameFramework
 			Vector3 cameraPos = inverseView.Translation;
 
 			// Each center is the average of four corners of one face of the frustum.
-			Vector3 farCenter = (points[0] + points[1] + points[2] + points[3]) / 4;
-			Vector3 nearCenter = (points[4] + points[5] + points[6] + points[7]) / 4;
+			Vector3 nearCenter = (points[0] + points[1] + points[2] + points[3]) / 4;
+			Vector3 farCenter = (points[4] + points[5] + points[6] + points[7]) / 4;
 
-			near = Vector3.Distance(cameraPos, farCenter);
-			far = Vector3.Distance(cameraPos, nearCenter);
+			near = Vector3.Distance(cameraPos, nearCenter);
+			far = Vector3.Distance(cameraPos, farCenter);
 
 			Resources.BoundingFrustums.GiveBack(frustum);
 			Resources.Vector3Array8s.GiveBack(points);

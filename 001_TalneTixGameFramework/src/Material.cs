@@ -31,13 +31,13 @@ namespace TalneTix.GameFramework
         /// </summary>
         private static int GetTypeIndex(System.Type type)
         {
-            int num = m_TypeIndices.IndexOf(type);
-            if (num == -1)
+            int index = m_TypeIndices.IndexOf(type);
+            if (index == -1)
             {
                 m_TypeIndices.Add(type);
-                num = m_TypeIndices.Count - 1;
+                index = m_TypeIndices.Count - 1;
             }
-            return num;
+            return index;
         }
 
         /// <summary>

@@ -59,10 +59,10 @@ namespace TalneTix.GameFramework
         {
             // For example, model 2 with material 3 gives 131075. Sorting is by model first, then
             // material, while MaterialIndex stays within 0–65535.
-            int thing1 = x.ModelIndex * 65536 + x.MaterialIndex;
-            int thing2 = y.ModelIndex * 65536 + y.MaterialIndex;
+            int xSortKey = x.ModelIndex * 65536 + x.MaterialIndex;
+            int ySortKey = y.ModelIndex * 65536 + y.MaterialIndex;
             // Negative, zero or positive, as a Comparison<ModelAndMaterial> expects.
-            return thing1 - thing2;
+            return xSortKey - ySortKey;
         }
     }
 }

@@ -48,18 +48,15 @@ namespace TalneTix.GameFramework {
 		public float GetEndT() {
 			// The valid parameter range runs from Knots[Order - 1] to Knots[Count - Order];
 			// outside it the basis functions do not sum to one.
-			float endT = Knots[Knots.Count - Order];
-			return endT;
+			return Knots[Knots.Count - Order];
 		}
 
 		public float GetStartT() {
-			float startT = Knots[Order - 1];
-			return startT;
+			return Knots[Order - 1];
 		}
 
 		public float N(int i, float t) {
-			float basis = N(i, Order, t);
-			return basis;
+			return N(i, Order, t);
 		}
 
 		public float N(int i, int order, float t) {
@@ -74,23 +71,22 @@ namespace TalneTix.GameFramework {
 
 			float x = t - Knots[i];
 			float y = Knots[i + order - 1] - Knots[i];
-			float temp1 = 0;
+			float leftWeight = 0;
 			// A zero-length knot span contributes zero, avoiding 0/0.
 			if (x != 0 && y != 0) {
-				temp1 = (x) / (y);
+				leftWeight = x / y;
 			}
-			float term1 = temp1 * N(i, order - 1, t);
+			float term1 = leftWeight * N(i, order - 1, t);
 
 			x = Knots[i + order] - t;
 			y = Knots[i + order] - Knots[i + 1];
-			float temp2 = 0;
+			float rightWeight = 0;
 			if (x != 0 && y != 0) {
-				temp2 = (x) / (y);
+				rightWeight = x / y;
 			}
-			float term2 = temp2 * N(i + 1, order - 1, t);
+			float term2 = rightWeight * N(i + 1, order - 1, t);
 
-			float basisn = term1 + term2;
-			return basisn;
+			return term1 + term2;
 		}
 
 		public void Plot(GameObject parent, Vector4 color, float stepSize) {
@@ -138,20 +134,19 @@ namespace TalneTix.GameFramework {
 			float sum = 0;
 			float ni = 0;
 			for (int k = start; k <= last; ++k) {
-				float temp = N(k, Order, t);
+				float basis = N(k, Order, t);
 				if (k == i) {
-					ni = temp;
+					ni = basis;
 				}
-				sum += ControlPoints[k].W * temp;
+				sum += ControlPoints[k].W * basis;
 			}
 			// When every weighted basis value is zero the division is not finite and 1 is returned
 			// instead.
-			float temp2 = ControlPoints[i].W / sum;
-			if (float.IsInfinity(temp2) || float.IsNaN(temp2)) {
+			float weightRatio = ControlPoints[i].W / sum;
+			if (float.IsInfinity(weightRatio) || float.IsNaN(weightRatio)) {
 				return 1f;
 			}
-			float div = temp2 * ni;
-			return div;
+			return weightRatio * ni;
 		}
 
 		public Vector3 Sample(float t) {

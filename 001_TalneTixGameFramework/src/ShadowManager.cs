@@ -202,7 +202,7 @@ namespace TalneTix.GameFramework
 
 
             //Create an up vector perpendicular to the light direction
-            Vector3 lightDir = Vector3.Cross(lightDirection, Vector3.Right);
+            Vector3 lightUp = Vector3.Cross(lightDirection, Vector3.Right);
 
             //Initial position
             Vector3 position = Vector3.Zero;
@@ -217,7 +217,7 @@ namespace TalneTix.GameFramework
             while (i >= 0)
             {
                 //Build the light view
-                m_LightViews[i] = Matrix.CreateLookAt(lightDirection, Vector3.Zero, lightDir);
+                m_LightViews[i] = Matrix.CreateLookAt(lightDirection, Vector3.Zero, lightUp);
 
                 // The scene's corners bound the cascade's depth range in light space.
                 boundingBoxCorners.Clear();
