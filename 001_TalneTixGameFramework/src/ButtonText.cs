@@ -140,7 +140,7 @@ namespace TalneTix.GameFramework
             string lastNormalText = text.Substring(lastAddedCharIndex);
             this.AddNormalText(lastNormalText);
             float textRunningStartX = 0f;
-            Vector2 screenSize = new Vector2((float)this.Game.GraphicsDevice.Viewport.Width, (float)this.Game.GraphicsDevice.Viewport.Height);
+            Vector2 screenSize = new Vector2(this.Game.GraphicsDevice.Viewport.Width, this.Game.GraphicsDevice.Viewport.Height);
             float normalTextOffsetY = 0f;
             float buttonTextOffsetY = 0f;
             // The smaller font is shifted down by half the height difference so both fonts share a
@@ -164,7 +164,7 @@ namespace TalneTix.GameFramework
                     // Converts the font's pixel measure to normalized width at the requested
                     // screen height, so the pieces sit edge to edge.
                     float cachedScreenFontHeight = textComponent.Size * screenSize.Y;
-                    float scaleFactor = cachedScreenFontHeight / (float)textComponent.Font.LineSpacing;
+                    float scaleFactor = cachedScreenFontHeight / textComponent.Font.LineSpacing;
                     Vector2 scaledLocalSize = localSize / screenSize;
                     scaledLocalSize *= scaleFactor;
                     textComponent.Position.X = textRunningStartX;

@@ -20,9 +20,7 @@ namespace TalneTix.GameFramework
 		{
 			int xWeight = GetWeight(x);
 			int yWeight = GetWeight(y);
-			int weightDifference = xWeight - yWeight;
-
-			return weightDifference;
+			return xWeight - yWeight;
 		}
 
 		public int GetWeight(Collision2dSolution solution)

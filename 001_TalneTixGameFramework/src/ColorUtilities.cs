@@ -107,8 +107,7 @@ namespace TalneTix.GameFramework
             r = MathHelper.Clamp(r, 0f, 1f);
             g = MathHelper.Clamp(g, 0f, 1f);
             b = MathHelper.Clamp(b, 0f, 1f);
-            Vector4 rgba = new Vector4((float)r, (float)g, (float)b, 1f);
-            return rgba;
+            return new Vector4(r, g, b, 1f);
         }
     }
 }

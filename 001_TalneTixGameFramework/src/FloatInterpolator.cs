@@ -28,9 +28,7 @@ namespace TalneTix.GameFramework
 			GetInterpolation(amount, out multiplier1, out multiplier2);
 
 			// For example, linear from 10 to 20 at 0.25 gives 0.75 × 10 + 0.25 × 20 = 12.5.
-			float result = (multiplier1 * StartValue) + (multiplier2 * EndValue);
-
-			return result;
+			return (multiplier1 * StartValue) + (multiplier2 * EndValue);
 		}
 	}
 }

@@ -14,9 +14,7 @@ namespace TalneTix.GameFramework
 		/// </summary>
 		public static bool GuideVisible()
 		{
-			bool isVisible = false;
-
-			return isVisible;
+			return false;
 		}
 	}
 }

@@ -20,15 +20,15 @@ namespace TalneTix.GameFramework
 
         public GridMenu(GameObject parent) : base(parent)
         {
-            base.AddComponent(new InputHandlerComponent(new Action<InputContext>(this.HandleInput)));
-            base.AddComponent(new UpdateableComponent(new UpdateableComponent.UpdateHandler(this.Update)));
+            base.AddComponent(new InputHandlerComponent(this.HandleInput));
+            base.AddComponent(new UpdateableComponent(this.Update));
         }
 
         public override void UpdateLayout()
         {
             // Cell size. Example: Size 0.7 with 5 columns gives 0.14 per cell, and the first
             // center is 0.5 - 0.35 + 0.07 = 0.22.
-            Vector2 intervalSize = new Vector2(this.Size.X / (float)this.RowSize, this.Size.Y / (float)this.RowCount);
+            Vector2 intervalSize = new Vector2(this.Size.X / this.RowSize, this.Size.Y / this.RowCount);
             Vector2 firstItemPos = this.Position - this.Size / 2f + intervalSize / 2f;
             // Items past RowSize*RowCount are still placed, below the grid area.
             for (int i = 0; i < this.ItemRoot.Children.Count; i++)
@@ -36,7 +36,7 @@ namespace TalneTix.GameFramework
                 int rowNumber = i / this.RowSize;
                 int colNumber = i % this.RowSize;
                 MenuItem menuItem = this.ItemRoot.Children[i] as MenuItem;
-                menuItem.Position = new Vector2((float)colNumber * intervalSize.X + firstItemPos.X, (float)rowNumber * intervalSize.Y + firstItemPos.Y);
+                menuItem.Position = new Vector2(colNumber * intervalSize.X + firstItemPos.X, rowNumber * intervalSize.Y + firstItemPos.Y);
             }
         }
 

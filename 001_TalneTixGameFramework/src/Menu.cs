@@ -57,27 +57,27 @@ namespace TalneTix.GameFramework
             this.ItemRoot = new GameObject("ItemRoot", this);
             this.m_IncrementRepeatHandler = new InputRepeatHandler()
             {
-                CommandAction = new Action(this.IncrementSelectedItem)
+                CommandAction = this.IncrementSelectedItem
             };
             this.m_DecrementRepeatHandler = new InputRepeatHandler()
             {
-                CommandAction = new Action(this.DecrementSelectedItem)
+                CommandAction = this.DecrementSelectedItem
             };
             this.m_NextItemRepeatHandler = new InputRepeatHandler()
             {
-                CommandAction = new Action(this.SelectNextItem)
+                CommandAction = this.SelectNextItem
             };
             this.m_PreviousItemRepeatHandler = new InputRepeatHandler()
             {
-                CommandAction = new Action(this.SelectPreviousItem)
+                CommandAction = this.SelectPreviousItem
             };
             this.m_NextRowRepeatHandler = new InputRepeatHandler()
             {
-                CommandAction = new Action(this.SelectNextRowItem)
+                CommandAction = this.SelectNextRowItem
             };
             this.m_PreviousRowRepeatHandler = new InputRepeatHandler()
             {
-                CommandAction = new Action(this.SelectPreviousRowItem)
+                CommandAction = this.SelectPreviousRowItem
             };
         }
 

@@ -52,7 +52,7 @@ namespace TalneTix.GameFramework
             return;
 
          // Calculate the amount of interpolation and clamp it to be between zero and one
-         float amount = (float) (m_AccumulatedTime / Duration);
+         float amount = m_AccumulatedTime / Duration;
          // Clamping makes an overshoot land exactly on the end value, e.g. 1.2 s into a 1 s
          // animation gives amount 1. A zero duration yields infinity or NaN before clamping.
          amount = MathHelper.Clamp (amount, 0, 1);

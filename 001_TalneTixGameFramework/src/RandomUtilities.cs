@@ -53,12 +53,10 @@ namespace TalneTix.GameFramework
         {
             // Each axis takes its own draw, so points fill the whole box between min and max, not
             // the line joining them.
-            Vector2 random = new Vector2() { 
+            return new Vector2() { 
                 X = MathHelper.Lerp(min.X, max.X, (float)Generator.NextDouble()), 
                 Y = MathHelper.Lerp(min.Y, max.Y, (float)Generator.NextDouble()) 
             };
-
-            return random;
         }
 
         /// <summary>
@@ -70,13 +68,11 @@ namespace TalneTix.GameFramework
         /// <returns>The random <see cref="Vector3"/>.</returns>
         public static Vector3 Between(Vector3 min, Vector3 max)
         {
-            Vector3 random = new Vector3() { 
+            return new Vector3() { 
                 X = MathHelper.Lerp(min.X, max.X, (float)Generator.NextDouble()), 
                 Y = MathHelper.Lerp(min.Y, max.Y, (float)Generator.NextDouble()),
                 Z = MathHelper.Lerp(min.Z, max.Z, (float)Generator.NextDouble()) 
             };
-
-            return random;
         }
 
         /// <summary>
@@ -174,8 +170,7 @@ namespace TalneTix.GameFramework
         public static Color GetRandomColor()
         {
             // Alpha is fixed at 1, so the colour is always opaque.
-            Color c = new Color(RandomUtilities.Between(0f, 1f), RandomUtilities.Between(0f, 1f), RandomUtilities.Between(0f, 1f), 1f);
-            return c;
+            return new Color(RandomUtilities.Between(0f, 1f), RandomUtilities.Between(0f, 1f), RandomUtilities.Between(0f, 1f), 1f);
         }
 
         #endregion

@@ -91,8 +91,7 @@ namespace TalneTix.GameFramework
          // With no public parameterless constructor this is null, and Invoke throws
          // NullReferenceException.
          System.Reflection.ConstructorInfo constructor = type.GetConstructor (new Type[0]);
-         T resource = (T) constructor.Invoke (null);
-         return resource;
+         return (T) constructor.Invoke (null);
       }
    }
 }

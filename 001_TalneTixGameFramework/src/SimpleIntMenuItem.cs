@@ -129,7 +129,7 @@ namespace TalneTix.GameFramework
          newValue = (newValue / ValueIncrement) * ValueIncrement;
          // Clamping happens after snapping, so a MinValue or MaxValue that is not a multiple of
          // the step can still be set exactly.
-         newValue = (int) MathHelper.Clamp (newValue, MinValue, MaxValue);
+         newValue = MathHelper.Clamp (newValue, MinValue, MaxValue);
          // Returning false lets the caller skip the display update and the change callback.
          if (newValue != origValue)
          {

@@ -52,9 +52,7 @@ namespace TalneTix.GameFramework {
 			result.AsyncWaitHandle.WaitOne();
 
 			// Get the storage container.
-			StorageContainer container = Device.EndOpenContainer(result);
-
-			return container;
+			return Device.EndOpenContainer(result);
 		}
 
 		public void Update(GameTime gameTime) {

@@ -17,7 +17,7 @@ namespace TalneTix.GameFramework
         /// Used by the float overloads that take no decimal_places argument.
         /// </summary>
         static readonly uint ms_default_decimal_places = 5;
-        static readonly char ms_default_pad_char = (char)'0';
+        static readonly char ms_default_pad_char = '0';
 
         public static StringBuilder Concat(this StringBuilder string_builder, uint uint_val, uint pad_amount, char pad_char, uint base_val)
         {

@@ -125,8 +125,7 @@ namespace TalneTix.GameFramework {
 		/// Returns one line height as a fraction of the viewport height.
 		/// </summary>
 		public static float GetNaturalSize(SpriteFont font, GraphicsDevice graphics) {
-			float size = (float)font.LineSpacing / graphics.Viewport.Height;
-			return size;
+			return (float)font.LineSpacing / graphics.Viewport.Height;
 		}
 	}
 }

@@ -45,8 +45,7 @@ namespace TalneTix.GameFramework
          GetInterpolation (amount, out first, out second);
          // For linear interpolation at 0.25 the weights would be 0.75 and 0.25, e.g. (0,0) to
          // (4,0) gives (1,0).
-         Vector2 result = first * StartValue + second * EndValue;
-         return result;
+         return first * StartValue + second * EndValue;
       }
    }
 }
