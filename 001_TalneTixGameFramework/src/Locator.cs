@@ -74,12 +74,11 @@ namespace TalneTix.GameFramework
         private void FindComponents(GameObject gameObject, int depth)
         {
             SceneObjects.Add(gameObject);
-            var oldComps = gameObject.Components;
-            var numComps = oldComps.Count;
-            for (int i = 0; i < numComps; i++)
+            var components = gameObject.Components;
+            var componentCount = components.Count;
+            for (int i = 0; i < componentCount; i++)
             {
-                var c = oldComps[i];
-				var type = c.GetType();
+                var c = components[i];
 				int typeIndex = c.TypeIndex;
 				while(m_ComponentLists.Count - 1 < Math.Max(typeIndex, Math.Max(m_RenderableTypeIndex, m_Renderable2dTypeIndex)))
 				{
@@ -134,11 +133,11 @@ namespace TalneTix.GameFramework
 				ActiveCoroutines.AddRange(gameObject.Coroutines);
 			}
 
-            var oldChildren = gameObject.Children;
-            var numOldChildren = oldChildren.Count;
-            for (int i = 0; i < numOldChildren; i++)
+            var children = gameObject.Children;
+            var childCount = children.Count;
+            for (int i = 0; i < childCount; i++)
             {
-                FindComponents(oldChildren[i], depth + 1);
+                FindComponents(children[i], depth + 1);
             }
 
 			// Lifts exclusions set on this object once its subtree is done, so its siblings are
