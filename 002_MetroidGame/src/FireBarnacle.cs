@@ -313,7 +313,7 @@ namespace MetroidGame
 
         #endregion
 
-        #region IE
+        #region Coroutine Steps
 
         /// <summary>
         /// Flips the sprite every 30 frames forever.
@@ -387,10 +387,10 @@ namespace MetroidGame
 
                     for (int i = 0; i < 10; i++)
                     {
-                        BloodParticle1 bp1 = ObjectPool.Take<BloodParticle1>();
-                        Parent.Add(bp1);
-                        bp1.Color = new Vector4(1f, 0.5f, 0.5f, 1f);
-                        bp1.DoSmallSplatParticle(m_Entity.Position);
+                        BloodParticle1 blood = ObjectPool.Take<BloodParticle1>();
+                        Parent.Add(blood);
+                        blood.Color = new Vector4(1f, 0.5f, 0.5f, 1f);
+                        blood.DoSmallSplatParticle(m_Entity.Position);
                     }
 
                     #endregion
@@ -409,15 +409,15 @@ namespace MetroidGame
                     // energy charge, so at most one drop.
                     if (RandomUtilities.PercentChance(2.5))
                     {
-                        ItemDrop<AmmoReplicator> id = ObjectPool.Take<ItemDrop<AmmoReplicator>>();
-                        id.Entity.Position = m_Entity.Position;
-                        Parent.Add(id);
+                        ItemDrop<AmmoReplicator> drop = ObjectPool.Take<ItemDrop<AmmoReplicator>>();
+                        drop.Entity.Position = m_Entity.Position;
+                        Parent.Add(drop);
                     }
                     else if (RandomUtilities.PercentChance(30.0))
                     {
-                        ItemDrop<EnergyCharge> id = ObjectPool.Take<ItemDrop<EnergyCharge>>();
-                        id.Entity.Position = m_Entity.Position;
-                        Parent.Add(id);
+                        ItemDrop<EnergyCharge> drop = ObjectPool.Take<ItemDrop<EnergyCharge>>();
+                        drop.Entity.Position = m_Entity.Position;
+                        Parent.Add(drop);
                     }
                     
                     #endregion

@@ -317,10 +317,10 @@ namespace MetroidGame
             if (ScrollingMode == ScrollingType.Horizontal)
             {
                 float ROOM_SWAP_THRESHOLD_RANGE = ROOM_SWAP_THRESHOLD * Room.PIXEL_SIZE.X;
-                int constant1 = gridPosition.X - 2;
+                int firstX = gridPosition.X - 2;
                 // Checks 5 grid cells centered on the camera's room. A room is kept only if its
                 // center is within 1.3 room widths of the camera center.
-                for (int x = constant1; x < constant1 + 5; x++)
+                for (int x = firstX; x < firstX + 5; x++)
                 {
                     Room r = World.GetRoomFromGrid(new Point(x, gridPosition.Y));
                     if (r != null && Math.Abs(r.CenterPixel.X - CameraComponent.Center.X) < ROOM_SWAP_THRESHOLD_RANGE)
@@ -330,8 +330,8 @@ namespace MetroidGame
             else
             {
                 float ROOM_SWAP_THRESHOLD_RANGE = ROOM_SWAP_THRESHOLD * Room.PIXEL_SIZE.Y;
-                int constant1 = gridPosition.Y - 2;
-                for (int y = constant1; y < constant1 + 5; y++)
+                int firstY = gridPosition.Y - 2;
+                for (int y = firstY; y < firstY + 5; y++)
                 {
                     Room r = World.GetRoomFromGrid(new Point(gridPosition.X, y));
                     if (r != null && Math.Abs(r.CenterPixel.Y - CameraComponent.Center.Y) < ROOM_SWAP_THRESHOLD_RANGE)

@@ -43,12 +43,10 @@ namespace MetroidGame
                     return -1;
 
                 //must compare type first, and type, due to structure of bit values, will take control of the comparison
-                int type = (int)x.Type - (int)y.Type;
-                int name = x.ItemName.CompareTo(y.ItemName);
-                name = (int)MathHelper.Clamp(name, -1, 1); //for safaety we support >2 character comparisons, and this clamps us down to -1 to 1.
-                int final = (type << 16) + name; //type in n'th binary position, name in 0th position
-
-                return final;
+                int typeOrder = (int)x.Type - (int)y.Type;
+                int nameOrder = x.ItemName.CompareTo(y.ItemName);
+                nameOrder = MathHelper.Clamp(nameOrder, -1, 1); //for safety we support >2 character comparisons, and this clamps us down to -1 to 1.
+                return (typeOrder << 16) + nameOrder; //type in n'th binary position, name in 0th position
             }
         }
         private static ItemComparer m_ItemComparer = new ItemComparer();

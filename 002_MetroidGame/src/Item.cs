@@ -85,10 +85,10 @@ namespace MetroidGame
 		/// </summary>
 		public static T Take<T>(int? quantity = null) where T: Item, new()
 		{
-			T tThis = ObjectPool.Take<T>();
-			tThis.Quantity = quantity;
-			tThis.IsEquipped = null;
-			return tThis;
+			T item = ObjectPool.Take<T>();
+			item.Quantity = quantity;
+			item.IsEquipped = null;
+			return item;
 		}
 
 		protected GameStateComponent m_GameState = null;
@@ -111,25 +111,25 @@ namespace MetroidGame
 			IsDiscovered = true;
 		}
 
-		private Player m_m_Player = null;
+		private Player m_CachedPlayer = null;
 		protected Player m_Player
 		{
 			get
 			{
-				if (m_m_Player == null && m_GameState != null)
-					m_m_Player = m_GameState.Player;
-				return m_m_Player;
+				if (m_CachedPlayer == null && m_GameState != null)
+					m_CachedPlayer = m_GameState.Player;
+				return m_CachedPlayer;
 			}
 		}
 
-		private World m_m_World = null;
+		private World m_CachedWorld = null;
 		protected World m_World
 		{
 			get
 			{
-				if (m_m_World == null && m_GameState != null)
-					m_m_World = m_GameState.World;
-				return m_m_World;
+				if (m_CachedWorld == null && m_GameState != null)
+					m_CachedWorld = m_GameState.World;
+				return m_CachedWorld;
 			}
 		}
 

@@ -28,13 +28,13 @@ namespace MetroidGame
             // The theme name is the last path segment, taken without its extension.
             Name = Path.GetFileNameWithoutExtension(themePath);
 
-            string metadataFiilePath = Path.Combine(themePath, "Metadata.inf");
+            string metadataFilePath = Path.Combine(themePath, "Metadata.inf");
 
             // A missing metadata file is allowed; the theme then keeps an empty dictionary and no
             // tint.
-            if (File.Exists(metadataFiilePath))
+            if (File.Exists(metadataFilePath))
             {
-                ParsingUtilities.ParseNameValuePairs(File.ReadAllText(metadataFiilePath), ref m_Metadata);
+                ParsingUtilities.ParseNameValuePairs(File.ReadAllText(metadataFilePath), ref m_Metadata);
             }
         }
 

@@ -15,11 +15,11 @@ namespace MetroidGame
 		// ========== PUBLIC READ-ONLY FIELDS ==========
 		public Room? ParentRoom;
 
-		GameStateComponent? _m_GameState;
+		GameStateComponent? m_CachedGameState;
 		/// <summary>
 		/// Looked up once on first use and cached after that.
 		/// </summary>
-		protected GameStateComponent? m_GameState { get { return _m_GameState ?? (_m_GameState = Nearest<GameStateComponent>()); } }
+		protected GameStateComponent? m_GameState { get { return m_CachedGameState ?? (m_CachedGameState = Nearest<GameStateComponent>()); } }
 
 		// ========== PUBLIC NON-EVENT FIELDS ==========
 		public Point GridPosition = new Point( 0, 0 );
