@@ -76,8 +76,7 @@ namespace MetroidGame
             var allExits = AvailableExits.Concat(InUseExits);
             // Max is worked out again for every exit, so the cost grows with the square of the
             // exit count.
-            RoomConfiguration farthestRoom = allExits.Where(e => e.DistanceFromEntrance == allExits.Max(ex => ex.DistanceFromEntrance)).RandomElement().ExitRoom;
-            return farthestRoom;
+            return allExits.Where(e => e.DistanceFromEntrance == allExits.Max(ex => ex.DistanceFromEntrance)).RandomElement().ExitRoom;
         }
 
         /// <summary>

@@ -222,7 +222,7 @@ namespace MetroidGame
 			m_Sprite.GetWorldRectangle(out topLeft, out size);
 		}
 
-		public override void SetWorldRectangle(Vector2? topLeft = default(Vector2?), Vector2? size = default(Vector2?))
+		public override void SetWorldRectangle(Vector2? topLeft = null, Vector2? size = null)
 		{
 			if (!topLeft.HasValue)
 				return;

@@ -211,7 +211,7 @@ namespace MetroidGame
             {
                 // Scale the redout to the relative hit of this damage, assuming an instant 100% deplete as our max.
 
-                float relativeDamage = (float)damage / (float)m_GameState.HealthMax;
+                float relativeDamage = (float)damage / m_GameState.HealthMax;
 
                 // Losing the full health bar in one frame adds 5, but the clamp below caps the
                 // value at 0.5. For example, losing 10 of 100 health adds 0.5, which is already

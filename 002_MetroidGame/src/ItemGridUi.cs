@@ -33,8 +33,8 @@ namespace MetroidGame
                     {
                         // Slots sit 65 units apart. Row 2, column 3 is at TopLeft + (195, 130).
                         m_ItemSlots[iRow, iColumn].Position = m_TopLeft + new Vector2(
-                            (float)iColumn * 65f,
-                            (float)iRow * 65f);
+                            iColumn * 65f,
+                            iRow * 65f);
                     }
                 }
 
@@ -234,7 +234,6 @@ namespace MetroidGame
             {
                 if ( inputContext.IsSinglePress(Keys.D1) )
                 {
-                    var quickslotItem = Inventory.Quickslots[0];
                     // Assigning the quickslot and sorting changes which item each grid index maps
                     // to. The HUD is refreshed to match.
                     Inventory.Quickslots[0] = selectedItem;
@@ -250,7 +249,6 @@ namespace MetroidGame
 
                 if ( inputContext.IsSinglePress(Keys.D2) )
                 {
-                    var quickslotItem = Inventory.Quickslots[1];
                     Inventory.Quickslots[1] = selectedItem;
                     Inventory.Sort();
 
@@ -262,7 +260,6 @@ namespace MetroidGame
 
                 if ( inputContext.IsSinglePress(Keys.D3) )
                 {
-                    var quickslotItem = Inventory.Quickslots[2];
                     Inventory.Quickslots[2] = selectedItem;
                     Inventory.Sort();
 
@@ -274,7 +271,6 @@ namespace MetroidGame
 
                 if ( inputContext.IsSinglePress(Keys.D4) )
                 {
-                    var quickslotItem = Inventory.Quickslots[3];
                     Inventory.Quickslots[3] = selectedItem;
                     Inventory.Sort();
 
@@ -286,7 +282,6 @@ namespace MetroidGame
 
                 if ( inputContext.IsSinglePress(Keys.D5) )
                 {
-                    var quickslotItem = Inventory.Quickslots[4];
                     Inventory.Quickslots[4] = selectedItem;
                     Inventory.Sort();
 
@@ -314,7 +309,7 @@ namespace MetroidGame
                             selectedItem.IsEquipped.HasValue
                             ? 
                             !selectedItem.IsEquipped : 
-                            (bool?)null;
+                            null;
 
                         if ( previouslyEquipped == selectedItem.IsEquipped && selectedItem.IsEquipped.HasValue )
                         {

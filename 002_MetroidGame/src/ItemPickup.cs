@@ -20,8 +20,7 @@ namespace MetroidGame
         public static ItemPickup<T> Create<T>(GameObject parent) where T : Item, new()
         {
             T item = ObjectPool.Take<T>();
-            ItemPickup<T> itemPickup = new ItemPickup<T>(parent, item);
-            return itemPickup;
+            return new ItemPickup<T>(parent, item);
         }
 
         /// <summary>

@@ -147,9 +147,8 @@ namespace MetroidGame
 
         public Boolean LeftOrRightHasEnoughSpace(Point gridPosition, Int32 spaceNeeded)
         {
-            bool result = HasEnoughSpace(new Point(gridPosition.X - 1, gridPosition.Y), spaceNeeded) ||
-                          HasEnoughSpace(new Point(gridPosition.X + 1, gridPosition.Y), spaceNeeded);
-            return result;
+            return HasEnoughSpace(new Point(gridPosition.X - 1, gridPosition.Y), spaceNeeded) ||
+                   HasEnoughSpace(new Point(gridPosition.X + 1, gridPosition.Y), spaceNeeded);
         }
 
         /// <summary>

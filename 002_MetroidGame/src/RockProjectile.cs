@@ -66,7 +66,7 @@ namespace MetroidGame
             }
 
             // Fade out.
-            float alpha = 1-((float)m_TimeElapsed / TimeLimit);
+            float alpha = 1-(m_TimeElapsed / TimeLimit);
             alpha = MathHelper.Clamp(alpha, 0, 1);
             m_Sprite.Alpha = (float)Math.Pow(alpha, 0.1f);
 

@@ -179,14 +179,12 @@ namespace MetroidGame
 		{
 			// Doors sit in the first or last column at row HEIGHT / 2 - 1; with HEIGHT 15 that is
 			// row 6. Returns null if that tile is not a door.
-			var door = Tiles[Room.HEIGHT / 2 - 1, 0] as IDoor;
-			return door;
+			return Tiles[Room.HEIGHT / 2 - 1, 0] as IDoor;
 		}
 
 		public IDoor GetDoorRight()
 		{
-			var door = Tiles[Room.HEIGHT / 2 - 1, Room.WIDTH - 1] as IDoor;
-			return door;
+			return Tiles[Room.HEIGHT / 2 - 1, Room.WIDTH - 1] as IDoor;
 		}
 
 		/// <summary>

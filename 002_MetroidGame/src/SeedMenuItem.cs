@@ -91,7 +91,7 @@ namespace MetroidGame
                 // increment 5 becomes 5.
                 newValue = (newValue / ValueIncrement) * ValueIncrement;
                 newValue = (int)MathHelper.Clamp(
-                    (float)newValue, (float)MinValue, (float)MaxValue);
+                    (float)newValue, MinValue, MaxValue);
             }
             if ( newValue != oldValue )
             {

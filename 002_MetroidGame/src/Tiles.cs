@@ -55,8 +55,7 @@ namespace MetroidGame
 			if (roomGridX < 0 || roomGridX >= World.SIZE.X || roomGridY < 0 || roomGridY >= World.SIZE.Y) return null;
 			var room = ParentRoom.ParentWorld!.Rooms[roomGridY, roomGridX];
 			if (room == null) return null;
-			var tile = room.Tiles![newY, newX];
-			return tile;
+			return room.Tiles![newY, newX];
 		}
 
 		public abstract void GetWorldRectangle( out Vector2 topLeft, out Vector2 size );
