@@ -106,7 +106,7 @@ namespace MetroidGame
         {
             m_Entity.IsEnabled          = false;
 
-            m_Sprite.GroupId            = 5;
+            m_Sprite.GroupId            = (int)DrawGroup.TilesetGeneration;
             m_Sprite.UseCameraPositioning = false;
             m_Light.Visible             = false;
 

@@ -332,7 +332,7 @@ namespace MetroidGame
 		/// </summary>
 		public void DoTilesetPreparation()
 		{
-			m_Sprite!.GroupId = 5;
+			m_Sprite!.GroupId = (int)DrawGroup.TilesetGeneration;
 			m_Sprite.UseCameraPositioning = false;
 			ContactDamageEntity!.IsEnabled = false;
 			ShotTargetEntity!.IsEnabled = false;

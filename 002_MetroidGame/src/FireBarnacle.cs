@@ -481,7 +481,7 @@ namespace MetroidGame
         /// </summary>
         public void DoTilesetPreparation()
         {
-            m_Sprite.GroupId = 5;
+            m_Sprite.GroupId = (int)DrawGroup.TilesetGeneration;
             m_Sprite.UseCameraPositioning = false;
             m_Sprite.TopLeft -= SPRITE_OFFSET;
             m_Entity.IsEnabled = false;

@@ -94,7 +94,7 @@ namespace MetroidGame
         // ITilesetPreparable ////////////////////////////////////////////////////////////////////////////////////////////////
         public void DoTilesetPreparation()
         {
-            Sprite.GroupId = 5;
+            Sprite.GroupId = (int)DrawGroup.TilesetGeneration;
             Sprite.UseCameraPositioning = false;
             Entity.IsEnabled            = false;
             c_Blink.Stop();

@@ -100,7 +100,7 @@ namespace MetroidGame
         /// </summary>
         public void DoTilesetPreparation()
         {
-            m_Sprite.GroupId = 5;
+            m_Sprite.GroupId = (int)DrawGroup.TilesetGeneration;
             m_Sprite.UseCameraPositioning = false;
             m_Entity.IsEnabled = false;
             Find<UpdateableComponent>().IsActive = false;

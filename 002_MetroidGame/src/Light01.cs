@@ -110,7 +110,7 @@ namespace MetroidGame
         /// </summary>
         public void DoTilesetPreparation()
         {
-            m_Sprite.GroupId = 5;
+            m_Sprite.GroupId = (int)DrawGroup.TilesetGeneration;
             m_Sprite.UseCameraPositioning = false;
             m_Sprite.Tint = m_GlowSprite.C.Tint;
 

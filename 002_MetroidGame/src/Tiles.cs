@@ -35,18 +35,18 @@ namespace MetroidGame
 			relativeY += GridPosition.Y;
 			// Rooms are 24 tiles wide and 15 tall; C# division truncates toward zero, so a
 			// negative remainder is wrapped below: x = -1 gives dx = -1, newX = 23.
-			int dx = relativeX / 24;
-			int newX = relativeX % 24;
-			int dy = relativeY / 15;
-			int newY = relativeY % 15;
+			int dx = relativeX / Room.WIDTH;
+			int newX = relativeX % Room.WIDTH;
+			int dy = relativeY / Room.HEIGHT;
+			int newY = relativeY % Room.HEIGHT;
 			if (newX < 0)
 			{
-				newX += 24;
+				newX += Room.WIDTH;
 				dx--;
 			}
 			if (newY < 0)
 			{
-				newY += 15;
+				newY += Room.HEIGHT;
 				dy--;
 			}
 			int roomGridX = ParentRoom.GridPosition.X + dx;
@@ -162,7 +162,7 @@ namespace MetroidGame
 		public void DoTilesetPreparation()
 		{
 			m_Entity!.IsEnabled = false;
-			m_Sprite!.GroupId = 5;
+			m_Sprite!.GroupId = (int)DrawGroup.TilesetGeneration;
 			m_Sprite.UseCameraPositioning = false;
 		}
 	}

@@ -282,7 +282,7 @@ namespace MetroidGame
                     else
                     {
                         // Rooms have a 2/3 chance to not receive a crate
-                        const double cratePlacementChance = 100.0 / CRATE_SPOTS_PER_ROOM / 3.0;
+                        const double cratePlacementChance = ODDS_ROOM_HAS_CRATE / CRATE_SPOTS_PER_ROOM;
                         // With three spots per room this is 100 / 3 / 3, about 11.1% per spot, so
                         // a room gets at least one crate about 1 - (8/9)^3, roughly 30%, of the
                         // time. A failed roll returns null, and the caller leaves that cell empty.
@@ -719,9 +719,9 @@ namespace MetroidGame
 
             // Rooms are 24 tiles wide and 15 tall, matching the full-room area used in
             // CreateOrOverwriteTiles.
-            for (int y = 0; y < 15; ++y)
+            for (int y = 0; y < Room.HEIGHT; ++y)
             {
-                for (int x = 0; x < 24; ++x)
+                for (int x = 0; x < Room.WIDTH; ++x)
                 {
                     int tileValue = layerDefinition[y, x];
                     Tile tile = room.Tiles[y, x];
@@ -754,7 +754,7 @@ namespace MetroidGame
 
             if (!area.HasValue)
             {
-                area = new Rectangle(0, 0, 24, 15);
+                area = new Rectangle(0, 0, Room.WIDTH, Room.HEIGHT);
             }
 
             int minX = area.Value.X;
