@@ -453,7 +453,7 @@ namespace MetroidGame
 
         private void AddLeftAndRightExits(RoomConfiguration leftRoom, RoomConfiguration rightRoom)
         {
-            CorridorExit l = new CorridorExit()
+            CorridorExit leftExit = new CorridorExit()
             {
                 ExitRoom = leftRoom,
                 DoorSide = RoomBoundaries.DoorLeft
@@ -461,30 +461,30 @@ namespace MetroidGame
 
             // An exit is available only when its destination is an empty cell inside the grid.
             // Every other exit counts as in use.
-            if (l.DestinationRoom != null && l.DestinationRoom.IsEmpty)
+            if (leftExit.DestinationRoom != null && leftExit.DestinationRoom.IsEmpty)
             {
-                leftRoom.Corridor.AvailableExits.Add(l);
+                leftRoom.Corridor.AvailableExits.Add(leftExit);
             }
             else
             {
-                leftRoom.Corridor.InUseExits.Add(l);
+                leftRoom.Corridor.InUseExits.Add(leftExit);
             }
 
-            CorridorExit r = new CorridorExit()
+            CorridorExit rightExit = new CorridorExit()
             {
                 ExitRoom = rightRoom,
                 DoorSide = RoomBoundaries.DoorRight
             };
 
-            if (r.DestinationRoom != null && r.DestinationRoom.IsEmpty)
+            if (rightExit.DestinationRoom != null && rightExit.DestinationRoom.IsEmpty)
             {
                 // Both exits are filed on leftRoom's corridor, which is the same corridor for
                 // every call made from UpdateExits.
-                leftRoom.Corridor.AvailableExits.Add(r);
+                leftRoom.Corridor.AvailableExits.Add(rightExit);
             }
             else
             {
-                leftRoom.Corridor.InUseExits.Add(r);
+                leftRoom.Corridor.InUseExits.Add(rightExit);
             }
         }
     }
